@@ -447,7 +447,7 @@ public class AIAimer : MonoBehaviour
 
         if (bestMatch != -1 && gunholder.inventory[bestMatch] != gunholder.activeGun)
         {
-            gunholder.Change(bestMatch, true);
+            gunholder.Change(bestMatch, false);
         }
     }
 }

@@ -539,8 +539,8 @@ public class AIController : MonoBehaviour
 
         // Each clip or gun held multiplies ammo appeal by 0.9. With 5 clips, 0.9^5 ≈ 0.59.
         float clipFactor = scorePerGun * Mathf.Pow(scoreAdjustPerGun, (float)numClips);
-        // Medkit appeal rises with current health, so the lowest health values medkits least.
-        float healthFactor = scorePerHealth * Mathf.Clamp01(soldier.health);
+        // Medkit appeal follows (1 - health), so the most hurt value medkits most.
+        float healthFactor = scorePerHealth * (1f - Mathf.Clamp01(soldier.health));
 
         int bestMatch = -1;
         float bestScore = 0f;

@@ -137,6 +137,7 @@ public class Controller : MonoBehaviour {
 		if (Globals.paused || death.fallenApart) {return;}
 		
 		if (gunholder.gun && gunholder.switchPhase <= 0) {
+			gunholder.gun.triggerSec = triggerSec;
 			if (trigger) {
 				// Fire(false) is still sent while the trigger is up, so the gun also hears the
 				// release.

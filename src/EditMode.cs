@@ -129,7 +129,7 @@ public class EditMode : MonoBehaviour {
         Vector3 max0 = t0.position + t0.localScale * 0.5f;
         // Blocks with a zero or negative size on any axis are deleted as degenerate.
         if (t0.localScale.x <= 0 || t0.localScale.y <= 0 || t0.localScale.z <= 0) {
-          EditHistory.StepAddAction(EditHistory.EditAction.ActionType.DEL, min0, max0);
+          EditHistory.StepAddAction(EditHistory.EditAction.ActionType.DelCube, min0, max0);
           Destroy(t0.gameObject);
           Block.list.RemoveAt(i0);
           finished = false;
@@ -143,7 +143,7 @@ public class EditMode : MonoBehaviour {
           Vector3 max1 = t1.position + t1.localScale * 0.5f;
           // b0 lies wholly inside b1, so b0 is redundant and is removed.
           if (min0.x >= min1.x && max0.x <= max1.x && min0.y >= min1.y && max0.y <= max1.y && min0.z >= min1.z && max0.z <= max1.z) {
-            EditHistory.StepAddAction(EditHistory.EditAction.ActionType.DEL, min0, max0);
+            EditHistory.StepAddAction(EditHistory.EditAction.ActionType.DelCube, min0, max0);
             Destroy(t0.gameObject);
             Block.list.RemoveAt(i0);
             finished = false;
@@ -169,12 +169,12 @@ public class EditMode : MonoBehaviour {
               Vector3 max2 = Vector3.Max(max0, max1);
               // The history records the old box, then the new box, then the delete of b1, so undo
               // can rebuild both blocks.
-              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.RESIZE, min0, max0);
-              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.RESIZE_NEW, min2, max2);
+              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.ChooseCube, min0, max0);
+              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.ModCube, min2, max2);
               // b0 becomes the union and b1 is destroyed. Only one merge happens per restart.
               t0.position = (min2 + max2) * 0.5f;
               b0.resize(max2 - min2);
-              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.DEL, min1, max1);
+              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.DelCube, min1, max1);
               Destroy(t1.gameObject);
               Block.list.RemoveAt(i1);
               finished = false;
@@ -185,11 +185,11 @@ public class EditMode : MonoBehaviour {
               if (Mathf.Abs(t0.position.x - t1.position.x) <= 0.5f * (t0.localScale.x + t1.localScale.x)) {
               Vector3 min2 = Vector3.Min(min0, min1);
               Vector3 max2 = Vector3.Max(max0, max1);
-              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.RESIZE, min0, max0);
-              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.RESIZE_NEW, min2, max2);
+              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.ChooseCube, min0, max0);
+              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.ModCube, min2, max2);
               t0.position = (min2 + max2) * 0.5f;
               b0.resize(max2 - min2);
-              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.DEL, min1, max1);
+              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.DelCube, min1, max1);
               Destroy(t1.gameObject);
               Block.list.RemoveAt(i1);
               finished = false;
@@ -200,11 +200,11 @@ public class EditMode : MonoBehaviour {
               if (Mathf.Abs(t0.position.y - t1.position.y) <= 0.5f * (t0.localScale.y + t1.localScale.y)) {
               Vector3 min2 = Vector3.Min(min0, min1);
               Vector3 max2 = Vector3.Max(max0, max1);
-              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.RESIZE, min0, max0);
-              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.RESIZE_NEW, min2, max2);
+              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.ChooseCube, min0, max0);
+              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.ModCube, min2, max2);
               t0.position = (min2 + max2) * 0.5f;
               b0.resize(max2 - min2);
-              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.DEL, min1, max1);
+              EditHistory.StepAddAction(EditHistory.EditAction.ActionType.DelCube, min1, max1);
               Destroy(t1.gameObject);
               Block.list.RemoveAt(i1);
               finished = false;

@@ -17,6 +17,8 @@ public class Pickup : MonoBehaviour {
 		//1 = health
 		//2 = jetpack
 		//3 = equip gun
+	public const int action_med = 1;
+	public const int action_gun = 3;
 	public GameObject fromPrefab;		//If this is 2D (as in, assigned at .Awake(), loaded from a prefab, instantiate it now
 	
 	private float[] recharger = new float[4];		//Timer for recharging per-player

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MapRepo : MonoBehaviour {
+	public static MapRepo me;
+
+	void Awake () {
+		me = this;
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the game engine: where a ray hit.
+namespace UnityEngine
+{
+    public struct RaycastHit
+    {
+        public Vector3 point;
+        public Vector3 normal;
+        public float distance;
+        public Collider collider;
+        public Transform transform { get { return collider.transform; } }
+    }
+}

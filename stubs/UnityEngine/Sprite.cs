@@ -1,0 +1,5 @@
+// Stand-in for the game engine: a picture (a blank placeholder).
+namespace UnityEngine
+{
+    public class Sprite : Object { }
+}
