@@ -20,7 +20,8 @@ public class Clock : MonoBehaviour {
 	}
 
 	void Update () {
-		if(Globals.paused || timeUp) return;
+		//a match with no time set (0) never runs out
+		if(Globals.paused || timeUp || playtime <= 0) return;
 		playtime -= Time.deltaTime;
 		if(playtime <= 0) {
 			playtime = 0;

@@ -42,6 +42,7 @@ namespace UnityEngine
 
         internal void Attach(Component c)
         {
+            Object.FillSerialized(c);
             c.m_GameObject = this;
             components.Add(c);
             EngineHost.Register(c);

@@ -104,6 +104,22 @@ namespace UnityEngine
             }
         }
 
+        // As the engine stores them, arrays, lists and strings of a component are never null.
+        internal static void FillSerialized(Object c)
+        {
+            for (Type t = c.GetType(); t != null && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || f.GetValue(c) != null) continue;
+                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+                    if (f.FieldType == typeof(string)) f.SetValue(c, string.Empty);
+                    else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                }
+            }
+        }
+
         // Copies what the engine serializes: plain values, references (pointed into the copy), and
         // new arrays and lists; anything else keeps the new instance's own value.
         static bool CopyValue(object v, Type type, Dictionary<Object, Object> map, out object result)

@@ -30,10 +30,9 @@ namespace UnityEngine
             if (dir == Vector3.zero) return false;
             float best = maxDistance;
             bool found = false;
-            foreach (Component c in EngineHost.components.ToArray())
+            foreach (Collider col in EngineHost.colliders)
             {
-                Collider col = c as Collider;
-                if (col == null || !col.solid || (mask & (1 << col.gameObject.layer)) == 0) continue;
+                if (!col.solid || (mask & (1 << col.gameObject.layer)) == 0) continue;
                 Vector3 min, max;
                 col.WorldBox(out min, out max);
                 min -= Vector3.one * grow;
@@ -76,7 +75,7 @@ namespace UnityEngine
         {
             const float eps = 1e-4f;
             float allowed = d;
-            foreach (Component c in EngineHost.components.ToArray())
+            foreach (Collider c in EngineHost.colliders)
             {
                 BoxCollider b = c as BoxCollider;
                 if (b == null || !b.solid || Own(self, b)) continue;
@@ -94,7 +93,7 @@ namespace UnityEngine
 
         internal static Collider Overlap(Component self, Vector3 min, Vector3 max)
         {
-            foreach (Component c in EngineHost.components.ToArray())
+            foreach (Collider c in EngineHost.colliders)
             {
                 BoxCollider b = c as BoxCollider;
                 if (b == null || !b.solid || Own(self, b)) continue;
