@@ -77,6 +77,7 @@ public class MainMenu : MonoBehaviour {
 		} else {
 			playPlayerName = pname3d.text;
 			playPlayerCount = 1;
+			playP1controls = true;		//the one 3D player plays with the keyboard and the mouse
 		}
 		PlayDataStorage.Save(open2dmode);
 		Globals.Set2dMode(open2dmode);

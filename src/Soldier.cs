@@ -17,6 +17,7 @@ public class Soldier : MonoBehaviour {
 	public const float helmHealthMax = 0.5f;
 	public const float bleedRate = 0.05f;		//health lost per second without a head
 	public const float headPickupDist = 4.0f;
+	public const float headPickupDelay = 1.0f;		//a head just lost flies off before it can be picked up
 	public const float headshotLine = 0.3f;		//share of the hitmask height above its centre where the head starts
 	public const float ghostMemory = 1.0f;		//seconds of positions kept for getGhostPosCompensated
 
@@ -65,6 +66,7 @@ public class Soldier : MonoBehaviour {
 	[HideInInspector]
 	public AudioSource au;
 
+	private float headLostTime;
 	private List<float> ghostTime = new List<float>();
 	private List<Vector3> ghostPos = new List<Vector3>();
 
@@ -121,7 +123,7 @@ public class Soldier : MonoBehaviour {
 		if(!hasHead) {
 			health -= bleedRate * Time.deltaTime;
 			Globals.Blood(transform.position, bleedRate * Time.deltaTime);
-			foreach(SoldierHead h in SoldierHead.list) {
+			if(Time.time - headLostTime > headPickupDelay) foreach(SoldierHead h in SoldierHead.list) {
 				if(h.owner || (h.transform.position - transform.position).sqrMagnitude > headPickupDist * headPickupDist) continue;
 				Destroy(h.gameObject);
 				death.RegainHead(true);
@@ -138,6 +140,7 @@ public class Soldier : MonoBehaviour {
 	public void RequestLoseHead (Vector3 force, Soldier from) {
 		if(!hasHead) return;
 		hasHead = false;
+		headLostTime = Time.time;
 		Rigidbody rb = head.GetComponent<Rigidbody>();
 		rb.velocity = force;
 		head.Duplicate();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -49,6 +50,21 @@ public static class World
         p.transform.rotation = Quaternion.identity;
         p.death.invincible = 0;
         return p;
+    }
+
+    /// <summary>A bot of the match, its own AI switched off, standing at a known place.</summary>
+    public static Soldier Bot(Vector3 at, int index = 0)
+    {
+        Program.RunUntil(() => Soldier.list.Count(s => !s.isPlayer && !s.deadState) > index, 200);
+        Soldier b = Soldier.list.Where(s => !s.isPlayer).ElementAt(index);
+        b.GetComponent<AIController>().enabled = false;
+        b.GetComponent<AIAimer>().enabled = false;
+        b.con.ResetInput();
+        b.transform.position = at;
+        b.transform.rotation = Quaternion.identity;
+        b.transform.Find("body/shoulders").localRotation = Quaternion.identity;
+        b.death.invincible = 0;
+        return b;
     }
 
     public static void Frames(int n) { EngineHost.Run(n, Program.frameTime); }
