@@ -197,8 +197,8 @@ public class SoldierTests
         Soldier p = World.Player(new Vector3(0, 4, 0));
         p.gunholder.Equip(Prefabs.rifle);
         Gun g = p.gunholder.gun;
-        g.ammo = 3;
         Program.Run(GunHolder.switchDuration);
+        g.ammo = 3;
         Input.SetButton("Reload", true);
         World.Frames(2);
         Input.SetButton("Reload", false);

@@ -60,6 +60,7 @@ public static class World
         b.GetComponent<AIController>().enabled = false;
         b.GetComponent<AIAimer>().enabled = false;
         b.con.ResetInput();
+        Program.Run(0.3f);		// the crouch and jump blends settle
         b.transform.position = at;
         b.transform.rotation = Quaternion.identity;
         b.transform.Find("body/shoulders").localRotation = Quaternion.identity;
