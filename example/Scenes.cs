@@ -10,7 +10,7 @@ using UnityEngine.UI;
 public static class Scenes
 {
     public const string titleMap = "arena";
-    public static GameObject menu3d, menu2d;
+    public static GameObject menu3d, menu2d, mapeditCamera;
 
     public static void Register()
     {
@@ -71,6 +71,7 @@ public static class Scenes
         }
         Button play = Build.Ui("Play", panel.transform, typeof(Button)).GetComponent<Button>();
         play.onClick.AddListener(m.Play);
+        Build.Ui("Edit", panel.transform, typeof(Button)).GetComponent<Button>().onClick.AddListener(m.Edit);
         return m;
     }
 
@@ -80,7 +81,7 @@ public static class Scenes
         Prefabs.Ensure();
         mainCamera = Build.Obj("Main Camera", null, typeof(Camera), typeof(AudioSource));
         mainCamera.tag = "MainCamera";
-        Build.Inactive(Build.Obj("Mapedit Camera", null, typeof(Camera)));
+        mapeditCamera = Build.Inactive(Build.Obj("Mapedit Camera", null, typeof(Camera)));
         Build.Obj("Grid", null, typeof(WireframeCustom)).GetComponent<WireframeCustom>().lineMaterial = Build.plain;
 
         GameObject canvas = Build.Ui("Canvas", null);
@@ -130,6 +131,11 @@ public static class Scenes
         pause.GetComponent<PauseMenu>().options = options;
         GameObject openSave = Build.Inactive(Build.Ui("Open Save", null, typeof(DialogBox)));
         openSave.GetComponent<DialogBox>().type = DialogBox.Dialogtype.OpenSave;
+        InputField file = Build.Field("file", openSave.transform, string.Empty);
+        openSave.GetComponent<DialogBox>().initialFocus = file;
+        file.gameObject.AddComponent<FieldSubmitHandler>().button = Build.Ui("Ok", openSave.transform, typeof(Button)).GetComponent<Button>();
+        Dropdown menuBar = Build.Ui("File Menu", canvas.transform, typeof(Dropdown)).GetComponent<Dropdown>();
+        menuBar.hotspots = new RectTransform[] { (RectTransform)Build.Ui("File", canvas.transform).transform };
         Build.Inactive(Build.Ui("Joypad Config", null, typeof(JoypadConfig)));
 
         GameObject g = Build.Obj("Globals", null, typeof(Globals));

@@ -83,6 +83,21 @@ public class MainMenu : MonoBehaviour {
 		Globals.Set2dMode(open2dmode);
 		playReady = true;
 		Globals.mode = 1;
+		MapEditor.editing = false;
+		SceneManager.LoadScene("game");
+	}
+
+	//the Edit button: the chosen map in the editor, with no bots and no clock
+	public void Edit () {
+		playBotCount = 0;
+		playTime = 0;
+		playMode = 0;
+		playPlayerCount = 1;
+		Globals.Set2dMode(false);
+		playReady = true;
+		Globals.mode = 0;
+		MapEditor.editing = true;
+		EditHistory.Clear();
 		SceneManager.LoadScene("game");
 	}
 }
