@@ -82,6 +82,7 @@ public class PlayerUI : MonoBehaviour {
 	public static void InitMultiplayer () {
 		int n = Soldier.localPlayerNum;
 		Globals.me.mainCamTr.gameObject.SetActive(false);
+		DeleteAllPanels();
 		me.panelParent.gameObject.SetActive(false);
 		for(int i = 0; i < me.mpCamera.Length; i++) {
 			bool on = i < n;
@@ -91,6 +92,12 @@ public class PlayerUI : MonoBehaviour {
 			float w = n > 2 ? 0.5f : 1, h = 0.5f;
 			me.mpCamera[i].GetComponent<Camera>().rect = new Rect(n > 2 ? (i % 2) * 0.5f : 0, i < (n > 2 ? 2 : 1) ? 0.5f : 0, w, h);
 			Soldier.localPlayer[i].mysc.Reassign();
+			//the guns already held get their panels on this player's HUD
+			foreach(GameObject g in Soldier.localPlayer[i].gunholder.inventory) {
+				Gun gun = g.GetComponent<Gun>();
+				gun.gunPanel = CreateGunPanel(gun, i);
+			}
+			mpRefreshOrder(i);
 		}
 	}
 }
