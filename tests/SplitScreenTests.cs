@@ -79,6 +79,8 @@ public class SplitScreenTests
     public void TheScoreboardListsATeamByScoreWithThePlayerInBoldAndFollowsChanges()
     {
         World.Match(bots: 2);
+        World.Bot(new Vector3(-60, 4, 0), 0);
+        World.Bot(new Vector3(60, 4, 0), 1);
         Input.SetButton("Scoreboard", true);
         World.Frames(2);
         Assert.True(PlayerUI.me.boardFFA.activeSelf);
