@@ -87,7 +87,7 @@ public class SplitScreenTests
         PlayerList list = PlayerUI.me.boardFFA.GetComponentInChildren<PlayerList>();
         Assert.Equal(3, list.listed.Count);
         PlayerListEntry me = list.listed[Soldier.mainPlayer];
-        Assert.Equal("<b>Player</b>", me.transform.Find("name").GetComponent<Text>().text);
+        Assert.Equal("<b>" + Soldier.mainPlayer.username + "</b>", me.transform.Find("name").GetComponent<Text>().text);
         Soldier bot = Soldier.list.First(s => !s.isPlayer);
         bot.score = 5;
         bot.username = "Ace";
