@@ -88,6 +88,26 @@ public class BotTests
     }
 
     [Fact]
+    public void ANewTargetMustBeWellUnderTheDistanceOfTheOneInSight()
+    {
+        World.Match(bots: 2);
+        Soldier p = World.Player(new Vector3(-77, 4, -38));		// out of sight while an old target lapses
+        p.death.invincible = 100;		// tracked, never fired at
+        Soldier other = World.Bot(new Vector3(60, 4, -30), 1);
+        Soldier b = Aimer(new Vector3(-75, 4, 25), Quaternion.Euler(0, 90, 0));
+        FieldInfo target = typeof(AIAimer).GetField("curTarget", BindingFlags.NonPublic | BindingFlags.Instance);
+        Program.Run(2.5f);
+        b.transform.rotation = Quaternion.Euler(0, 90, 0);
+        p.transform.position = new Vector3(25, 4, 25);
+        Assert.True(Program.RunUntil(() => (Soldier)target.GetValue(b.GetComponent<AIAimer>()) == p, 100));
+        other.transform.position = new Vector3(-5, 4, 28);
+        Program.Run(0.5f);
+        Assert.Equal(p, (Soldier)target.GetValue(b.GetComponent<AIAimer>()));
+        other.transform.position = new Vector3(-35, 4, 28);
+        Assert.True(Program.RunUntil(() => (Soldier)target.GetValue(b.GetComponent<AIAimer>()) == other, 50));
+    }
+
+    [Fact]
     public void TheGunChoiceSwitchesToTheChosenGunByItsIndex()
     {
         World.Match(bots: 1);

@@ -96,7 +96,10 @@ public class WeaponTests
         gh.Equip(Prefabs.rifle);
         Assert.Equal(3 + 3 + 1, rifle.clips);
         Assert.Equal(3, gh.inventory.Count);
-        gh.Change(1, true);
+        Program.Run(0.6f);
+        Input.SetAxis("Mouse ScrollWheel", 1);		// the wheel past the last gun wraps to the first
+        World.Frames(1);
+        Input.SetAxis("Mouse ScrollWheel", 0);
         Assert.Equal(0, gh.invCurrent);
         gh.Change(-1, true);
         Assert.Equal(2, gh.invCurrent);
@@ -255,6 +258,24 @@ public class WeaponTests
         p.gunholder.Change(-1, true);
         Assert.Equal(60, cam.fieldOfView, 1);
         Assert.False(Globals.me.scopeParent.activeSelf);
+    }
+
+    [Fact]
+    public void DebrisFliesStopsEmittingAfterItsLifetimeAndIsGoneAfterItLingers()
+    {
+        World.Match();
+        GameObject go = new GameObject("debris", typeof(ParticleSystem));
+        ExplosionDebris d = go.AddComponent<ExplosionDebris>();
+        d.startSpeedMin = d.startSpeedMax = d.speedMax = 10;
+        d.lifetime = 0.5f;
+        d.linger = 0.5f;
+        Program.Run(0.3f);
+        Assert.NotEqual(Vector3.zero, go.transform.position);
+        Assert.True(go.transform.position.z > 0);
+        Program.Run(0.3f);
+        Assert.False(go.GetComponent<ParticleSystem>().emission.enabled);
+        Program.Run(0.6f);
+        Assert.True(go == null);
     }
 
     [Fact]
