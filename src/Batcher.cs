@@ -4,10 +4,7 @@ using UnityEngine;
 /// Batches the map's blocks for drawing once play starts.
 /// </summary>
 public class Batcher : MonoBehaviour {
-	public static bool batched;
-
 	public static void Batch (bool on) {
-		batched = on;
 		if(!on) return;
 		foreach(Block b in Block.list) StaticBatchingUtility.Combine(b.gameObject);
 	}

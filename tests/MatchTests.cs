@@ -53,7 +53,7 @@ public class MatchTests
         Assert.True(Globals.me.clock.activeSelf);
         Assert.InRange(Clock.playtime, 119, 120);
         Assert.Equal(2, AIAimer.difficulty);
-        Assert.True(Batcher.batched);
+        Assert.Contains(Block.list[0].gameObject, StaticBatchingUtility.combined);
         Assert.Empty(EngineHost.errors);
     }
 
