@@ -38,11 +38,6 @@ public static class Program
         Console.WriteLine("Title scene: " + Block.list.Count + " blocks, " + SpawnPoint.list.Count + " spawn points, " + Pickup.list.Count + " pickups, " + Soldier.list.Count + " soldiers");
         Play(c);
         RunUntil(() => EngineHost.activeScene != "title", 10);
-        if (EngineHost.activeScene != "game")
-        {
-            Console.WriteLine(MainMenu.error);
-            return 1;
-        }
         Run(1f);
         if (!MainMenu.error.Equals(string.Empty) || EngineHost.activeScene != "game")
         {

@@ -41,7 +41,7 @@ public class MapSaveLoad : MonoBehaviour {
 		}
 		if(!additive) Clear();
 		float lowest = float.MaxValue;
-		int count = 0;
+		int count = 0, kind;
 		for(int i = 1; i < lines.Length; i++) {
 			string[] w = lines[i].Trim().Split(new char[] {' ', '\t'}, StringSplitOptions.RemoveEmptyEntries);
 			if(w.Length == 0) continue;
@@ -54,8 +54,8 @@ public class MapSaveLoad : MonoBehaviour {
 					go.transform.localScale = Vector3.Max(a, b) - Vector3.Min(a, b);
 					go.GetComponent<Block>().Init(false);
 					lowest = Mathf.Min(lowest, Mathf.Min(a.y, b.y));
-				} else if(w[0] == "object" && w.Length == 5 && EditMode.getObjectInd(w[1]) >= 0) {
-					GameObject prefab = EditMode.me.availableObjects[EditMode.getObjectInd(w[1])];
+				} else if(w[0] == "object" && w.Length == 5 && (kind = EditMode.getObjectInd(w[1])) >= 0) {
+					GameObject prefab = EditMode.me.availableObjects[kind];
 					GameObject go = (GameObject)Instantiate(prefab, new Vector3(Num(w[2]), Num(w[3]), Num(w[4])), Quaternion.identity);
 					go.name = prefab.name;
 				} else {

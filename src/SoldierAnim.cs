@@ -36,10 +36,12 @@ public class SoldierAnim : MonoBehaviour {
 	public static Color skinColor = new Color(1, 0.8f, 0.6f);
 
 	private Soldier soldier;
+	private CharacterController cc;
 
 	void Awake () {
 		shoulderstr = transform.Find("shoulders");
 		soldier = transform.parent.GetComponent<Soldier>();
+		cc = transform.parent.GetComponent<CharacterController>();
 	}
 
 	void Update () {
@@ -58,7 +60,7 @@ public class SoldierAnim : MonoBehaviour {
 			if(kickback >= 1) kickback = 0;
 		}
 		//pose: crouch over stand, then jump or fall over that while in the air
-		Vector3[] air = soldier.con.GetComponent<CharacterController>().velocity.y > 0 ? Globals.me.pose_jump : Globals.me.pose_fall;
+		Vector3[] air = cc.velocity.y > 0 ? Globals.me.pose_jump : Globals.me.pose_fall;
 		Vector3 pos = Vector3.Lerp(Vector3.Lerp(Globals.me.pose_stand[0], Globals.me.pose_crouch[0], crouching), air[0], airBlend);
 		Vector3 rot = Vector3.Lerp(Vector3.Lerp(Globals.me.pose_stand[1], Globals.me.pose_crouch[1], crouching), air[1], airBlend);
 		transform.localPosition = pos + Vector3.back * kickbackAmount * Mathf.Sin(Mathf.PI * kickback);

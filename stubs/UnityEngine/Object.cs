@@ -90,33 +90,32 @@ namespace UnityEngine
             return go;
         }
 
+        // The fields the engine stores: public or [SerializeField], not readonly or [NonSerialized].
+        static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null)) yield return f;
+        }
+
         static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
         {
-            for (Type t = from.GetType(); t != null && t != typeof(object); t = t.BaseType)
+            foreach (FieldInfo f in SerializedFields(from.GetType()))
             {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
-                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    object v;
-                    if (CopyValue(f.GetValue(from), f.FieldType, map, out v)) f.SetValue(to, v);
-                }
+                object v;
+                if (CopyValue(f.GetValue(from), f.FieldType, map, out v)) f.SetValue(to, v);
             }
         }
 
         // As the engine stores them, arrays, lists and strings of a component are never null.
         internal static void FillSerialized(Object c)
         {
-            for (Type t = c.GetType(); t != null && t != typeof(object); t = t.BaseType)
+            foreach (FieldInfo f in SerializedFields(c.GetType()))
             {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || f.IsNotSerialized || f.GetValue(c) != null) continue;
-                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (f.FieldType == typeof(string)) f.SetValue(c, string.Empty);
-                    else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
-                }
+                if (f.GetValue(c) != null) continue;
+                if (f.FieldType == typeof(string)) f.SetValue(c, string.Empty);
+                else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
             }
         }
 
