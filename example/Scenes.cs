@@ -82,13 +82,16 @@ public static class Scenes
         mainCamera = Build.Obj("Main Camera", null, typeof(Camera), typeof(AudioSource));
         mainCamera.tag = "MainCamera";
         mapeditCamera = Build.Inactive(Build.Obj("Mapedit Camera", null, typeof(Camera)));
-        Build.Obj("Grid", null, typeof(WireframeCustom)).GetComponent<WireframeCustom>().lineMaterial = Build.plain;
+        WireframeCustom grid = Build.Obj("Grid", null, typeof(WireframeCustom)).GetComponent<WireframeCustom>();
+        grid.lineMaterial = Build.plain;
+        grid.lineColor = new Color[] { new Color(1, 1, 1, 0.5f), new Color(1, 1, 1, 0.2f) };
 
         GameObject canvas = Build.Ui("Canvas", null);
         GameObject editor = Build.Obj("Map Editor", null, typeof(MapEditor), typeof(EditMode), typeof(EditHistory), typeof(AIOutliner));
         MapEditor me = editor.GetComponent<MapEditor>();
         me.blockPrefab = Prefabs.block;
         me.mainCanvas = canvas;
+        me.editCamera = mapeditCamera;
         me.region = Build.Inactive(Build.Obj("Region", null)).transform;
         me.message = Build.Label("Message", canvas.transform);
         EditMode em = editor.GetComponent<EditMode>();

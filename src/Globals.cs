@@ -163,6 +163,7 @@ public class Globals : MonoBehaviour {
       MapEditor.me.setMessage("Error occurred while loading map!");
     }
     if (!MainMenu.error.Equals(string.Empty)) {
+      MapEditor.editing = false;
       SceneManager.LoadScene("title");
       return;
     }

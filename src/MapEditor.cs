@@ -13,12 +13,17 @@ public class MapEditor : MonoBehaviour {
 	public GameObject blockPrefab;
 	public GameObject mainCanvas;
 	public Transform region;
+	public GameObject editCamera;		//the "Mapedit Camera", on while editing
 	[HideInInspector]
 	public int curAction;		//2 and above: a region action is running
 	public Text message;
 
 	void Awake () {
 		me = this;
+	}
+
+	void Start () {
+		if(editCamera) editCamera.SetActive(editing);
 	}
 
 	void Update () {
@@ -50,8 +55,10 @@ public class MapEditor : MonoBehaviour {
 	public void Cleanup () {
 		int before = Block.list.Count;
 		EditHistory.StartStep("Cleanup");
+		if(message) message.text = string.Empty;
 		EditMode.Cleanup();
 		EditHistory.EndStep();
+		if(message && message.text != string.Empty) return;		//an aborted cleanup has said so
 		setMessage("Cleanup: " + (before - Block.list.Count) + " blocks fewer");
 	}
 

@@ -128,15 +128,41 @@ public class EditorTests
     }
 
     [Fact]
-    public void TheGridDrawsForTheEditorsCameraOnly()
+    public void TheGridDrawsInItsTwoColoursForTheEditorsCameraOnlyWhileEditing()
     {
-        Editor();
+        World.Title();
         GL.vertices.Clear();
         World.Frames(1);
         Assert.Empty(GL.vertices);
-        Scenes.mapeditCamera.SetActive(true);
-        World.Frames(1);
-        Assert.Equal((13 + 13 + 38 + 38) * 2, GL.vertices.Count);
+        Editor();
+        Assert.Equal((13 + 13 + 38 + 38) * 2, GL.colors.Count);
+        Color major = GL.colors[0], minor = GL.colors[GL.colors.Count - 1];		// the major lines come first
+        Assert.True(major.a > 0 && minor.a > 0 && major != minor);
+        Assert.Equal((13 + 13) * 2, GL.colors.Count(c => c == major));
+        Assert.Equal((38 + 38) * 2, GL.colors.Count(c => c == minor));
+    }
+
+    [Fact]
+    public void EditOnAMissingMapGoesBackToATitleWhoseSoldiersRespawn()
+    {
+        World.Title();
+        MainMenu.me.ChoseMap("no-such-map");
+        MainMenu.me.transform.Find("Edit").GetComponent<Button>().onClick.Invoke();
+        Assert.True(Program.RunUntil(() => EngineHost.activeScene == "game", 10));
+        Assert.True(Program.RunUntil(() => EngineHost.activeScene == "title", 10));
+        Assert.Equal("Map file not found!", MainMenu.error);
+        Assert.False(MapEditor.editing);
+        Assert.True(Program.RunUntil(() => Soldier.list.Count > 0 && Soldier.list.All(s => !s.deadState), 300));
+    }
+
+    [Fact]
+    public void ACleanupPastItsLimitLeavesItsAbortOnTheMessageLine()
+    {
+        Editor();
+        for (int i = 0; i < 202; i++)
+            AddBlock(new Vector3(200, 0, i), new Vector3(201, 1, i + 1));
+        MapEditor.me.Cleanup();
+        Assert.Contains("aborted", MapEditor.me.message.text);
     }
 
     [Fact]
