@@ -136,6 +136,8 @@ public static class Prefabs
         l.rocket = r;
         l.damage = 1.5f;
         l.range = 20;
+        // The bots weigh a gun by its damage per shot: for the launcher, what a rocket deals.
+        go.GetComponent<Gun>().damage = l.damage;
     }
 
     static void FlamerParts(GameObject go)
@@ -146,6 +148,8 @@ public static class Prefabs
         g.soundFadeInDur = 0.1f;
         g.soundFadeOutDur = 0.3f;
         GunFlamer f = go.AddComponent<GunFlamer>();
+        // The bots weigh a gun by damage / minInterval: for the flamer, its damage rate.
+        g.damage = f.damageRate * g.minInterval;
         f.prt = Build.Obj("flames", go.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         GameObject blob = Build.Obj("Flame", null, typeof(Rigidbody), typeof(SphereCollider), typeof(FlamerParticle));
         blob.GetComponent<Rigidbody>().useGravity = false;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Builds the bots' waypoint graph from the loaded map's blocks: points where a soldier can stand,
-/// linked when near, within a jump up or a drop down, and in sight.
+/// linked when near, within a jump up or a drop down, and the way between them is clear.
 /// </summary>
 public class AIOutliner : MonoBehaviour {
 	public static AIOutliner me;
@@ -51,15 +51,24 @@ public class AIOutliner : MonoBehaviour {
 			waypointPickups[i] = new List<Pickup>();
 		}
 		for(int i = 0; i < waypoint.Count; i++) {
-			for(int j = i + 1; j < waypoint.Count; j++) {
+			for(int j = 0; j < waypoint.Count; j++) {
 				Vector3 d = waypoint[j] - waypoint[i];
-				if(d.x * d.x + d.z * d.z > linkDist * linkDist || !AIController.LOS(waypoint[i], waypoint[j])) continue;
-				if(d.y <= jumpHeight && d.y >= -dropHeight) paths[i].Add(j);
-				if(-d.y <= jumpHeight && -d.y >= -dropHeight) paths[j].Add(i);
+				if(i == j || d.x * d.x + d.z * d.z > linkDist * linkDist || d.y > jumpHeight || d.y < -dropHeight) continue;
+				if(Way(waypoint[i], waypoint[j])) paths[i].Add(j);
 			}
 		}
 		hasWaypoints = waypoint.Count > 0;
 		foreach(Pickup p in Pickup.list) p.RenewWaypoint();
+	}
+
+	//the way a soldier goes from a to b: on at a's height, then a drop falls at b and a climb goes up at
+	//the face it meets, so the way passes over the block being climbed and not through it
+	static bool Way (Vector3 a, Vector3 b) {
+		Vector3 on = new Vector3(b.x, a.y, b.z);
+		RaycastHit hit;
+		if(b.y > a.y && Physics.Raycast(a, on - a, out hit, (on - a).magnitude, 1 << Globals.blockLayer)) on = a + (on - a).normalized * (hit.distance - 1);
+		Vector3 up = new Vector3(on.x, b.y, on.z);
+		return AIController.LOS(a, on) && AIController.LOS(on, up) && AIController.LOS(up, b);
 	}
 
 	static bool Inside (Vector3 p) {

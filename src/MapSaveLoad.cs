@@ -76,8 +76,13 @@ public class MapSaveLoad : MonoBehaviour {
 		return float.Parse(s, CultureInfo.InvariantCulture);
 	}
 
+	//the old map is switched off at once: it is destroyed only at the end of the frame, and the
+	//waypoints are built before that
 	static void Clear () {
-		foreach(Block b in Block.list.ToArray()) Destroy(b.gameObject);
+		foreach(Block b in Block.list.ToArray()) {
+			b.gameObject.SetActive(false);
+			Destroy(b.gameObject);
+		}
 		Block.list.Clear();
 		foreach(MapObject mo in MapObject.list.ToArray()) Destroy(mo.gameObject);
 		MapObject.list.Clear();

@@ -44,6 +44,34 @@ public class BotTests
     }
 
     [Fact]
+    public void TheGraphClimbsAFaceAndDropsFromAnEdgeButNeverGoesUpThroughABlock()
+    {
+        World.Title();
+        Map("climb", "MAP 1\nblock 0 -2 0 60 0 10\nblock 10 0 0 30 20 10\nblock 40 14 0 60 16 10\n");
+        MapSaveLoad.LoadMap("climb", false);
+        Func<float, float, int> at = (x, y) => AIOutliner.waypoint.FindIndex(w => w.x == x && Mathf.Abs(w.y - y) < 1);
+        int floor = at(5, 4), top = at(15, 24), between = at(35, 4), under = at(45, 4), slab = at(45, 20);
+        Assert.Contains(top, AIOutliner.paths[floor]);
+        Assert.Contains(floor, AIOutliner.paths[top]);
+        Assert.Contains(between, AIOutliner.paths[slab]);
+        Assert.DoesNotContain(slab, AIOutliner.paths[between]);
+        Assert.DoesNotContain(slab, AIOutliner.paths[under]);
+    }
+
+    [Fact]
+    public void ABotComesDownFromTheBridgeAndGoesUpForTheSniper()
+    {
+        World.Match(bots: 1);
+        World.Player(new Vector3(-75, 4, 35)).death.invincible = 1000;
+        Soldier b = World.Bot(new Vector3(0, 20, -15));
+        b.GetComponent<AIController>().enabled = true;
+        Assert.True(Program.RunUntil(() => b.transform.position.y < 10, 500));
+        Pickup sniper = Pickup.list.Single(p => p.name.StartsWith("SniperPickup"));
+        foreach (Pickup p in Pickup.list.Where(p => p != sniper).ToArray()) UnityEngine.Object.Destroy(p.gameObject);
+        Assert.True(Program.RunUntil(() => b.delayedPickup.Contains(sniper), 15000));
+    }
+
+    [Fact]
     public void AHurtBotFindsItsWayToAMedkit()
     {
         Map("corridor", "MAP 1\nblock -60 -2 -10 60 0 10\nobject Spawn -50 4.5 0\nobject Medkit 50 3 0\n");
@@ -120,5 +148,19 @@ public class BotTests
         typeof(AIAimer).GetField("allowRangeFactor", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ai, 1f);
         typeof(AIAimer).GetMethod("EvaluateGuns", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ai, new object[] { 130f });
         Assert.Equal("Rifle", b.gunholder.gun.title);
+    }
+
+    [Fact]
+    public void TheGunChoiceWeighsTheLauncherByWhatItsRocketDeals()
+    {
+        World.Match(bots: 1);
+        Soldier b = World.Bot(new Vector3(0, 4, 0));
+        b.gunholder.Equip(Prefabs.rocketLauncher);
+        b.gunholder.Change(0, false);
+        Assert.Equal("Pistol", b.gunholder.gun.title);
+        AIAimer ai = b.GetComponent<AIAimer>();
+        typeof(AIAimer).GetField("sameGunScore", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ai, 0f);
+        typeof(AIAimer).GetMethod("EvaluateGuns", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ai, new object[] { 100f });
+        Assert.Equal("Rocket Launcher", b.gunholder.gun.title);
     }
 }
