@@ -63,7 +63,7 @@ public static class Program
                 case "--difficulty": c.difficulty = int.Parse(args[++i]); break;
                 case "--minutes": c.minutes = int.Parse(args[++i]); break;
                 case "--2d": c.is2d = true; break;
-                case "--players": c.players = int.Parse(args[++i]); break;
+                case "--players": c.players = int.Parse(args[++i]); if (c.players < 1 || c.players > 4) throw new FormatException("players is 1-4"); break;
                 default: throw new ArgumentException("unknown option " + args[i]);
             }
         }

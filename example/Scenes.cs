@@ -122,7 +122,7 @@ public static class Scenes
         {
             GameObject cam = Build.Obj("Player Camera " + (i + 1), null, typeof(Camera), typeof(AudioSource), typeof(CustomCuller));
             cam.GetComponent<CustomCuller>().pid = i;
-            Build.Obj("Decal Camera", cam.transform, typeof(Camera));
+            Build.Obj("Decal Camera", cam.transform, typeof(Camera), typeof(CustomCuller)).GetComponent<CustomCuller>().pid = i;
             ui.mpCamera[i] = Build.Inactive(cam);
             ui.mpPanelParent[i] = Build.Inactive(Build.Ui("Panels " + (i + 1), hud.transform)).transform;
         }

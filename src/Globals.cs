@@ -204,9 +204,7 @@ public class Globals : MonoBehaviour {
         s.laserline.exclusiveCamera = PlayerUI.me.mpCamera[i].GetComponent<Camera>();
         s.laserline.exclusiveDecalCamera = PlayerUI.me.mpCamera[i].transform.Find("Decal Camera").GetComponent<Camera>();
       }
-      if (Soldier.localPlayerNum > 1) {
-        PlayerUI.InitMultiplayer();
-      }
+      PlayerUI.InitMultiplayer();
       if (MainMenu.playMode == 1) {
         for (int i = 0; i < Soldier.localPlayerNum; i++) {
           // Assumes the chosen teams are 1 or 2. Team 0 would index -1.

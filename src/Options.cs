@@ -79,7 +79,7 @@ public class Options : MonoBehaviour {
 				} else {
 					f.SetValue(null, Convert.ChangeType(val, f.FieldType));
 				}
-			} catch(FormatException) {
+			} catch(Exception e) when (e is FormatException || e is OverflowException) {
 			}
 		}
 	}

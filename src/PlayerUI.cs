@@ -78,20 +78,25 @@ public class PlayerUI : MonoBehaviour {
 		}
 	}
 
-	//each local player gets a part of the screen, its own camera and its own panels
+	//each local player gets a part of the screen and its own camera; a split screen also gives each
+	//its own panels, while one player keeps the single HUD, where GunHolder puts its panels
 	public static void InitMultiplayer () {
 		int n = Soldier.localPlayerNum;
+		bool split = n > 1;
 		Globals.me.mainCamTr.gameObject.SetActive(false);
-		DeleteAllPanels();
-		me.panelParent.gameObject.SetActive(false);
+		if(split) {
+			DeleteAllPanels();
+			me.panelParent.gameObject.SetActive(false);
+		}
 		for(int i = 0; i < me.mpCamera.Length; i++) {
 			bool on = i < n;
 			me.mpCamera[i].SetActive(on);
-			me.mpPanelParent[i].gameObject.SetActive(on);
+			me.mpPanelParent[i].gameObject.SetActive(on && split);
 			if(!on) continue;
-			float w = n > 2 ? 0.5f : 1, h = 0.5f;
-			me.mpCamera[i].GetComponent<Camera>().rect = new Rect(n > 2 ? (i % 2) * 0.5f : 0, i < (n > 2 ? 2 : 1) ? 0.5f : 0, w, h);
+			float w = n > 2 ? 0.5f : 1, h = split ? 0.5f : 1;
+			me.mpCamera[i].GetComponent<Camera>().rect = new Rect(n > 2 ? (i % 2) * 0.5f : 0, split && i < (n > 2 ? 2 : 1) ? 0.5f : 0, w, h);
 			Soldier.localPlayer[i].mysc.Reassign();
+			if(!split) continue;
 			//the guns already held get their panels on this player's HUD
 			foreach(GameObject g in Soldier.localPlayer[i].gunholder.inventory) {
 				Gun gun = g.GetComponent<Gun>();

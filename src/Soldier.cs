@@ -67,6 +67,7 @@ public class Soldier : MonoBehaviour {
 	public AudioSource au;
 
 	private float headLostTime;
+	private float bled;		//lost by bleeding since the blood last showed
 	private List<float> ghostTime = new List<float>();
 	private List<Vector3> ghostPos = new List<Vector3>();
 
@@ -122,7 +123,12 @@ public class Soldier : MonoBehaviour {
 
 		if(!hasHead) {
 			health -= bleedRate * Time.deltaTime;
-			Globals.Blood(transform.position, bleedRate * Time.deltaTime);
+			//the blood shows once the loss makes a particle
+			bled += bleedRate * Time.deltaTime;
+			if(bled >= Globals.bloodCountPer) {
+				Globals.Blood(transform.position, bled);
+				bled = 0;
+			}
 			if(Time.time - headLostTime > headPickupDelay) foreach(SoldierHead h in SoldierHead.list) {
 				if(h.owner || (h.transform.position - transform.position).sqrMagnitude > headPickupDist * headPickupDist) continue;
 				Destroy(h.gameObject);

@@ -46,7 +46,7 @@ public class SoldierCamera : MonoBehaviour {
 	public void SetScope (float zoom) {
 		scope = zoom;
 		if(cam) cam.fieldOfView = defaultFov / zoom;
-		if(Globals.me.scopeParent) Globals.me.scopeParent.SetActive(zoom > 1);
+		if(Globals.me.scopeParent && soldier.isPlayer) Globals.me.scopeParent.SetActive(zoom > 1);
 	}
 
 	//a cloned local player takes its own split-screen camera

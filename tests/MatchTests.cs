@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,6 +13,12 @@ public class MatchTests
         World.Frames(1);
         Input.SetKey(key, false);
         World.Frames(1);
+    }
+
+    /// <summary>What Options' static constructor does at the start.</summary>
+    static void ReadConfig()
+    {
+        typeof(Options).GetMethod("LoadConfig", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
     }
 
     [Fact]
@@ -27,7 +34,9 @@ public class MatchTests
         Program.Play(new Program.Choices { mode = 1, bots = 2, minutes = 3, difficulty = 4 });
         World.Frames(1);
 
-        typeof(Options).TypeInitializer.Invoke(null, null);		// the next start reads the config file
+        Options.lastName = string.Empty;
+        Options.lastTimeLim = 0;
+        ReadConfig();
         Assert.Equal("Ada", Options.lastName);
         Assert.Equal(3, Options.lastTimeLim);
 
@@ -36,6 +45,19 @@ public class MatchTests
         Assert.Equal("2", MainMenu.me.botInput.text);
         Assert.Equal(4f, MainMenu.me.botDiff.value);
         Assert.Equal(1, MainMenu.playMode);
+    }
+
+    [Fact]
+    public void AConfigLineThatDoesNotParseKeepsItsSetting()
+    {
+        World.Title();
+        string config = Path.Combine(World.dataPath, Options.configFile);
+        File.WriteAllText(config, "lastTimeLim=99999999999\nlastName=Bo\n");
+        int kept = Options.lastTimeLim;
+        ReadConfig();
+        Assert.Equal(kept, Options.lastTimeLim);
+        Assert.Equal("Bo", Options.lastName);
+        File.Delete(config);
     }
 
     [Fact]

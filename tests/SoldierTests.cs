@@ -120,9 +120,11 @@ public class SoldierTests
         SoldierHead loose = SoldierHead.list.Single(h => !h.owner);
         Assert.False(loose.inPlace);
         float before = p.health;
+        int blood = Globals.me.blood.GetComponent<ParticleSystem>().emitted;
         p.transform.position = new Vector3(40, 4, 30);
-        Program.Run(Soldier.headPickupDelay);
+        Program.Run(Globals.bloodCountPer / Soldier.bleedRate + 0.1f);
         Assert.True(p.health < before);
+        Assert.True(Globals.me.blood.GetComponent<ParticleSystem>().emitted > blood);
         p.transform.position = loose.transform.position;
         World.Frames(2);
         Assert.True(p.hasHead);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -38,27 +39,61 @@ public class SplitScreenTests
         Assert.Equal(90, p2.transform.eulerAngles.y, 1);
     }
 
+    /// <summary>What each camera shows, noted as it draws.</summary>
+    class Seen : MonoBehaviour
+    {
+        public System.Func<string> look;
+        public Dictionary<Camera, string> by = new Dictionary<Camera, string>();
+        void OnRenderObject() { by[Camera.current] = look(); }
+    }
+
     [Fact]
     public void LasersAndPickupsShowOnEachPlayersOwnCamera()
     {
-        Match2D(2, 0);
-        Soldier p1 = Soldier.localPlayer[0], p2 = Soldier.localPlayer[1];
+        Match2D(3, 0);
+        Soldier[] ps = Soldier.localPlayer;
         Pickup med = Pickup.list.First(p => p.action == Pickup.action_med);
-        p2.health = 0.5f;
-        p2.transform.position = med.transform.position;
+        ps[1].health = 0.5f;
+        ps[1].transform.position = med.transform.position;
         World.Frames(2);
-        p2.transform.position = new Vector3(60, 4, 0);
+        ps[1].transform.position = new Vector3(60, 4, 0);
         Renderer r = med.transform.GetChild(0).GetComponent<Renderer>();
-        med.GetComponent<Pickup>().CheckVisibility(0);
-        Assert.Equal(med.matEnabled, r.sharedMaterial);
-        med.GetComponent<Pickup>().CheckVisibility(1);
-        Assert.Equal(med.matDisabled, r.sharedMaterial);
-        World.Frames(1);		// the second player's camera draws last
-        Assert.Equal(med.matDisabled, r.sharedMaterial);
-        MeshRenderer line1 = p1.laserline.transform.GetChild(0).GetComponent<MeshRenderer>();
-        MeshRenderer line2 = p2.laserline.transform.GetChild(0).GetComponent<MeshRenderer>();
-        Assert.False(line1.enabled);
-        Assert.True(line2.enabled);
+        System.Func<Laserline2, int, bool> on = (l, part) => l.transform.GetChild(part).GetComponent<MeshRenderer>().enabled;
+        Seen seen = new GameObject("seen").AddComponent<Seen>();
+        seen.look = () => string.Concat(ps.Select(p => (on(p.laserline, 0) ? "L" : "-") + (on(p.laserline, 1) ? "D" : "-"))) + (r.sharedMaterial == med.matEnabled ? " med" : "");
+        World.Frames(1);
+        for (int i = 0; i < 3; i++)
+        {
+            Camera cam = PlayerUI.me.mpCamera[i].GetComponent<Camera>();
+            Camera decal = cam.transform.Find("Decal Camera").GetComponent<Camera>();
+            string none = "------", shown = i == 1 ? "" : " med";
+            Assert.Equal(none.Remove(i * 2, 2).Insert(i * 2, "L-") + shown, seen.by[cam]);
+            Assert.Equal(none.Remove(i * 2, 2).Insert(i * 2, "-D") + shown, seen.by[decal]);
+        }
+        Assert.Empty(EngineHost.errors);
+    }
+
+    [Fact]
+    public void OnePlayerIn2DIsShownAndHeardThroughTheFirstPlayerCamera()
+    {
+        Match2D(1, 0);
+        Soldier p = Soldier.localPlayer[0];
+        p.transform.position = new Vector3(60, 4, 0);
+        World.Frames(1);
+        Transform cam = PlayerUI.me.mpCamera[0].transform;
+        Assert.True(cam.gameObject.activeSelf);
+        Assert.False(Globals.me.mainCamTr.gameObject.activeSelf);
+        Assert.Equal(1, cam.GetComponent<Camera>().rect.height);
+        Assert.Equal(p.transform.position.x, cam.position.x, 1);
+        GameObject s = Object.Instantiate(Globals.me.defaultSoundSource, cam.position + new Vector3(10, 0, 100), Quaternion.identity);
+        AudioSource au = s.GetComponent<AudioSource>();
+        SoundControl.ListenAs2d(au, 1);
+        Assert.Equal(1 - 10f / au.maxDistance, au.volume, 3);
+        p.health = 0;
+        Assert.True(Program.RunUntil(() => p.deadState, 10));
+        Assert.True(Program.RunUntil(() => !p.deadState, 300));
+        Assert.Equal(1, PlayerUI.me.panelParent.childCount);
+        Assert.Empty(EngineHost.errors);
     }
 
     [Fact]

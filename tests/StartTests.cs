@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -15,5 +17,21 @@ public class StartTests
         Assert.Equal(5, Soldier.list.Count);
         Assert.False(MapEditor.me.mainCanvas.activeSelf);
         Assert.Empty(EngineHost.errors);
+    }
+
+    [Fact]
+    public void TheStartRefusesAPlayerCountOutsideOneToFour()
+    {
+        TextWriter err = Console.Error;
+        StringWriter said = new StringWriter();
+        Console.SetError(said);
+        try
+        {
+            Assert.Equal(2, Program.Main(new[] { "--2d", "--players", "5" }));
+            Assert.Equal(2, Program.Main(new[] { "--players", "0" }));
+        }
+        finally { Console.SetError(err); }
+        Assert.Contains("players is 1-4", said.ToString());
+        Assert.Contains("usage:", said.ToString());
     }
 }

@@ -237,9 +237,10 @@ public class WeaponTests
     [Fact]
     public void ViewModeTogglesTheScopeTheWheelZoomsAndSwitchingUnzooms()
     {
-        World.Match();
+        World.Match(bots: 1);
         Soldier p = World.Player(new Vector3(0, 4, 0));
         p.gunholder.Equip(Prefabs.sniper);
+        World.Bot(new Vector3(30, 4, 0)).gunholder.Equip(Prefabs.sniper);		// unzoomed, it leaves the player's overlay alone
         Program.Run(0.6f);
         Camera cam = Globals.me.mainCamTr.GetComponent<Camera>();
         Input.SetButton("View Mode", true);
