@@ -10,7 +10,7 @@ using UnityEngine.UI;
 public static class Scenes
 {
     public const string titleMap = "arena";
-    public static GameObject menu3d, menu2d, mapeditCamera;
+    public static GameObject menu3d, menu2d;
 
     public static void Register()
     {
@@ -81,7 +81,7 @@ public static class Scenes
         Prefabs.Ensure();
         mainCamera = Build.Obj("Main Camera", null, typeof(Camera), typeof(AudioSource));
         mainCamera.tag = "MainCamera";
-        mapeditCamera = Build.Inactive(Build.Obj("Mapedit Camera", null, typeof(Camera)));
+        GameObject mapeditCamera = Build.Inactive(Build.Obj("Mapedit Camera", null, typeof(Camera)));
         WireframeCustom grid = Build.Obj("Grid", null, typeof(WireframeCustom)).GetComponent<WireframeCustom>();
         grid.lineMaterial = Build.plain;
         grid.lineColor = new Color[] { new Color(1, 1, 1, 0.5f), new Color(1, 1, 1, 0.2f) };

@@ -20,6 +20,15 @@ public class BotTests
         return b;
     }
 
+    /// <summary>The bot's gun choice for a target this far, with no liking for the gun in hand and no range allowance.</summary>
+    static void ChooseGun(Soldier b, float distance)
+    {
+        AIAimer ai = b.GetComponent<AIAimer>();
+        typeof(AIAimer).GetField("sameGunScore", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ai, 0f);
+        typeof(AIAimer).GetField("allowRangeFactor", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ai, 1f);
+        typeof(AIAimer).GetMethod("EvaluateGuns", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ai, new object[] { distance });
+    }
+
     [Fact]
     public void TheGraphLinksNearPointsInSightAndOnlyDropsFromAHighLedge()
     {
@@ -143,10 +152,7 @@ public class BotTests
         b.gunholder.Equip(Prefabs.rifle);
         b.gunholder.Equip(Prefabs.shotgun);
         Assert.Equal(2, b.gunholder.invCurrent);
-        AIAimer ai = b.GetComponent<AIAimer>();
-        typeof(AIAimer).GetField("sameGunScore", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ai, 0f);
-        typeof(AIAimer).GetField("allowRangeFactor", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ai, 1f);
-        typeof(AIAimer).GetMethod("EvaluateGuns", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ai, new object[] { 130f });
+        ChooseGun(b, 130);
         Assert.Equal("Rifle", b.gunholder.gun.title);
     }
 
@@ -158,9 +164,7 @@ public class BotTests
         b.gunholder.Equip(Prefabs.rocketLauncher);
         b.gunholder.Change(0, false);
         Assert.Equal("Pistol", b.gunholder.gun.title);
-        AIAimer ai = b.GetComponent<AIAimer>();
-        typeof(AIAimer).GetField("sameGunScore", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ai, 0f);
-        typeof(AIAimer).GetMethod("EvaluateGuns", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ai, new object[] { 100f });
+        ChooseGun(b, 100);
         Assert.Equal("Rocket Launcher", b.gunholder.gun.title);
     }
 }
