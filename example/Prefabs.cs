@@ -50,9 +50,11 @@ public static class Prefabs
         shotgun = Gun("Shotgun", 2, 0.12f, 120, 6, 4, 0.8f, true, 8);
         sniper = Gun("Sniper", 3, 0.9f, 1000, 5, 3, 1.0f, true, 1);
         sniper.AddComponent<GunScope>();
-        rocketLauncher = Gun("Rocket Launcher", 4, 0, 500, 1, 4, 1.0f, true, 1);
+        rocketLauncher = Gun("Rocket Launcher", 4, 0, 500, 1, 4, 1.0f, true, 0);
         RocketParts(rocketLauncher);
-        flamer = Gun("Flamer", 5, 0, 30, 100, 2, 0.05f, false, 1);
+        // The flamer reaches as far as its flames burn: they come to rest a few units ahead and
+        // burn damageRange (10) beyond.
+        flamer = Gun("Flamer", 5, 0, 13, 100, 2, 0.05f, false, 0);
         FlamerParts(flamer);
         guns = new GameObject[] { pistol, rifle, shotgun, sniper, rocketLauncher, flamer };
         foreach (GameObject g in guns) Build.Prefab(g);

@@ -157,10 +157,14 @@ public class BotTests
     }
 
     [Fact]
-    public void TheGunChoiceWeighsTheLauncherByWhatItsRocketDeals()
+    public void TheGunChoiceWeighsTheLauncherByWhatItsRocketDealsAndLeavesOutAGunThatCannotReach()
     {
         World.Match(bots: 1);
         Soldier b = World.Bot(new Vector3(0, 4, 0));
+        b.gunholder.Equip(Prefabs.flamer);
+        Assert.Equal("Flamer", b.gunholder.gun.title);
+        ChooseGun(b, 20);
+        Assert.Equal("Pistol", b.gunholder.gun.title);
         b.gunholder.Equip(Prefabs.rocketLauncher);
         b.gunholder.Change(0, false);
         Assert.Equal("Pistol", b.gunholder.gun.title);

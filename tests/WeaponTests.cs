@@ -175,22 +175,22 @@ public class WeaponTests
     }
 
     [Fact]
-    public void ARocketFliesAndExplodesOnABlockHurtingWhoIsNear()
+    public void ARocketFliesAndExplodesOnTheSoldierInItsWayWhoIsUnhurtUntilItArrives()
     {
         World.Match(bots: 1);
-        Soldier p = World.Player(new Vector3(70, 4, 6));
+        Soldier p = World.Player(new Vector3(70, 4, 0));
         Soldier b = World.Bot(new Vector3(40, 4, 0));
         b.transform.rotation = Quaternion.Euler(0, 90, 0);
         b.gunholder.Equip(Prefabs.rocketLauncher);
         Program.Run(0.6f);
-        int blasts = Globals.me.explosion.GetComponent<ParticleSystem>().emitted;
+        int blasts = Globals.me.explosion.GetComponent<ParticleSystem>().emitted, trails = Globals.me.trailPoolIndex;
         Shoot(b.gunholder.gun);
         Assert.Equal(1, p.health);		// the rocket is still on its way
-        Program.Run(0.5f);
-        Assert.True(Globals.me.explosion.GetComponent<ParticleSystem>().emitted > blasts);
+        Assert.Equal(trails, Globals.me.trailPoolIndex);
+        Assert.True(Program.RunUntil(() => Globals.me.explosion.GetComponent<ParticleSystem>().emitted > blasts, 30));
         Assert.True(p.health < 1);
         Assert.Equal(Soldier.hitType.EXPLOSION, p.lastHitType);
-        Assert.True(p.lastHitPush.x < 0);
+        Assert.True(p.lastHitPush.x > 0);
         Assert.True(p.mysc.oscillation > 0);
         Assert.Equal(1, b.health);
     }
@@ -208,12 +208,13 @@ public class WeaponTests
     }
 
     [Fact]
-    public void FlamesBurnEnemiesButNotTheirOwnerTeammatesOrTheShielded()
+    public void FlamesBurnEnemiesInReachButNotTheirOwnerTeammatesOrTheShielded()
     {
         World.Match(mode: 1, bots: 3);
-        Soldier p = World.Player(new Vector3(0, 4, 0));
+        Soldier p = World.Player(new Vector3(3, 4, 0));
         Soldier shooter = BotOfTeam(2, new Vector3(0, 4, -12));
-        Soldier mate = BotOfTeam(2, new Vector3(3, 4, 0));
+        Soldier mate = BotOfTeam(2, new Vector3(-3, 4, 0));
+        Soldier far = BotOfTeam(1, new Vector3(0, 4, 8));		// in the line of fire, beyond the flames
         Others();
         shooter.gunholder.Equip(Prefabs.flamer);
         Program.Run(0.6f);
@@ -225,6 +226,7 @@ public class WeaponTests
         Assert.Equal(Soldier.hitType.BURN, p.lastHitType);
         Assert.Equal(1, mate.health);
         Assert.Equal(1, shooter.health);
+        Assert.Equal(1, far.health);
         p.health = 1;
         p.death.invincible = 10;
         shooter.con.trigger = true;
