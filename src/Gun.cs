@@ -319,23 +319,7 @@ public class Gun : MonoBehaviour
 
         ammo--;
         delay = minInterval;
-        // Dead or invincible soldiers and teammates get their colliders off so the rays pass
-        // through them; team 0 is always hittable. The shooter's own collider is turned off after
-        // the loop so the loop can't turn it back on.
-        foreach (Soldier s in Soldier.list)
-        {
-            CapsuleCollider col = s.bodyCol;
-            if (s.deadState || s.death.invincible > 0f)
-            {
-                col.enabled = false;
-            }
-            else
-            {
-                col.enabled = s.team == 0 || s.team != soldier.team; //team No1 doesn't protect from friendly fire
-            }
-        }
-        CapsuleCollider scol = soldier.bodyCol;
-        scol.enabled = false;
+        SetShotColliders(soldier);
 
         GameObject g;
         RaycastHit hit;
@@ -496,6 +480,29 @@ public class Gun : MonoBehaviour
 
         return true;
     }
+
+    // The colliders a shot of this soldier meets; a rocket in flight sets them too.
+    public static void SetShotColliders(Soldier soldier)
+    {
+        // Dead or invincible soldiers and teammates get their colliders off so the rays pass
+        // through them; team 0 is always hittable. The shooter's own collider is turned off after
+        // the loop so the loop can't turn it back on.
+        foreach (Soldier s in Soldier.list)
+        {
+            CapsuleCollider col = s.bodyCol;
+            if (s.deadState || s.death.invincible > 0f)
+            {
+                col.enabled = false;
+            }
+            else
+            {
+                col.enabled = s.team == 0 || s.team != soldier.team; //team No1 doesn't protect from friendly fire
+            }
+        }
+        CapsuleCollider scol = soldier.bodyCol;
+        scol.enabled = false;
+    }
+
     public void Reload()
     {
         // clips == 0 means none are left, and -1 never decreases, giving endless reloads.

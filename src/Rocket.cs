@@ -19,12 +19,8 @@ public class Rocket : MonoBehaviour {
 		if(!flying || Globals.paused) return;
 		lifetime -= Time.deltaTime;
 		float step = speed * Time.deltaTime;
-		//a shot's collider rules (each soldier's own aiming turns its own off); the shooter's own hitmask lets its rocket out
-		if(soldier) {
-			foreach(Soldier s in Soldier.list)
-				s.bodyCol.enabled = !s.deadState && s.death.invincible <= 0f && (s.team == 0 || s.team != soldier.team);
-			soldier.bodyCol.enabled = false;
-		}
+		//a shot's collider rules (each soldier's own aiming turns its own off), which let the rocket out of its shooter
+		if(soldier) Gun.SetShotColliders(soldier);
 		RaycastHit hit;
 		if(Physics.Raycast(transform.position, transform.forward, out hit, step, Globals.layermask)) {
 			Globals.Explosion(hit.point, damage, range, soldier, Soldier.hitType.EXPLOSION);
