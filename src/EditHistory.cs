@@ -53,6 +53,7 @@ public class EditHistory : MonoBehaviour {
 	private void Awake () {
 		me = this;
 		stepList.Clear();
+		currentStepInd = 0;
 		depth = 0;
 		recording = false;
 	}

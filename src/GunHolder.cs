@@ -50,6 +50,8 @@ public class GunHolder : MonoBehaviour
         if(activeGun)
         {
             gun = activeGun.GetComponent<Gun>();
+            inventory.Add(activeGun);
+            invCurrent = 0;
         }
         else
         {

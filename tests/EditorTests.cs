@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -102,6 +103,11 @@ public class EditorTests
     public void WithNothingToUndoOrRedoTheEditorSaysSo()
     {
         Editor();
+        AddBlock(new Vector3(100, 0, 0), new Vector3(110, 10, 10));
+        AddBlock(new Vector3(110, 0, 0), new Vector3(120, 10, 10));
+        MapEditor.me.Cleanup();
+        SceneManager.LoadScene("game");		// the scene reloads: its history starts empty
+        World.Frames(3);
         MapEditor.me.Undo();
         Assert.Equal("Nothing to undo", MapEditor.me.message.text);
         MapEditor.me.Redo();

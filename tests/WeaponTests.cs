@@ -127,6 +127,17 @@ public class WeaponTests
         Program.Run(0.6f);
         Assert.Equal("Pistol", p.gunholder.gun.title);
         Assert.Single(p.gunholder.inventory);
+        Soldier b = Object.Instantiate(Globals.me.defaultSoldier).GetComponent<Soldier>();
+        GameObject held = Object.Instantiate(Prefabs.rifle, b.gunholder.transform);		// handed to the holder before it starts
+        held.GetComponent<Gun>().soldier = b;
+        b.gunholder.activeGun = held;
+        World.Frames(1);
+        rifle = b.gunholder.gun;
+        rifle.ammo = 0;
+        rifle.clips = 0;
+        Program.Run(0.6f);
+        Assert.Empty(EngineHost.errors);
+        Assert.Equal(held, b.gunholder.activeGun);		// its only gun, slot 0, stays
     }
 
     [Fact]
