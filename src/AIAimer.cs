@@ -223,9 +223,8 @@ public class AIAimer : MonoBehaviour
             {
                 float actualAngle = Vector3.Angle(shoulders.forward, (aimAt - shoulders.position));
 
-                // The trigger needs the shoulders within 5 degrees of the aim point.
-                // accuracyToFire is not used here.
-                if (actualAngle < 5f)
+                // The trigger needs the shoulders within accuracyToFire degrees of the aim point.
+                if (actualAngle < accuracyToFire)
                 {
                     if (reconsiderTimer <= 0f)
                     {
@@ -245,9 +244,8 @@ public class AIAimer : MonoBehaviour
                 curTarget = null;
             }
 
-            // Linger is reset only when the target is reacquired, so even a visible target is
-            // dropped after maxTargetLinger unless the scan below picks it again.
-            curTargetLinger += Time.deltaTime;
+            // Linger counts the time since the target was last in sight.
+            curTargetLinger = inLOS ? 0f : curTargetLinger + Time.deltaTime;
 
             if (curTargetLinger > maxTargetLinger)
             {

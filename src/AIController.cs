@@ -331,8 +331,6 @@ public class AIController : MonoBehaviour
             pickupBurn -= Time.deltaTime;
         }
 
-        // pickupTime is never reset on a successful pickup, so the 3s budget is shared across
-        // consecutive pickups.
         if (pickupTime > pickupMaxTime) // unable to get to a pickup, so abort all pickups
         {
             pickupTime = 0f;
@@ -351,6 +349,7 @@ public class AIController : MonoBehaviour
             if (soldier.delayedPickup.Contains(goForPickup[0]))
             {
                 goForPickup.RemoveAt(0);
+                pickupTime = 0f;
             }
         }
         else if (follow.Count > 0)
@@ -551,9 +550,9 @@ public class AIController : MonoBehaviour
             if (scannerActive[i])
             {
                 Vector3 lastPos = AIOutliner.waypoint[scanner[i][scanner[i].Count - 1]] - transform.position;
-                // Distance is added to the score, not subtracted, so longer routes score slightly
-                // higher.
-                runningScore = lastPos.magnitude * scorePerMetre;
+                // Distance is subtracted from the score, so of routes with equal pickups the
+                // nearer wins.
+                runningScore = -lastPos.magnitude * scorePerMetre;
 
                 for (int j = 0; j < scanner[i].Count; j++)
                 {
@@ -570,8 +569,8 @@ public class AIController : MonoBehaviour
                 }
 
 
-                // Routes scoring 0 are never picked; with bestScore starting at 0, a route from
-                // the current spot can lose out to any movement.
+                // Routes scoring 0 or less are never picked; with nothing worth the way the
+                // soldier stays put and scans again.
                 if (runningScore > bestScore)
                 {
                     bestScore = runningScore;

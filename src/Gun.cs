@@ -323,7 +323,7 @@ public class Gun : MonoBehaviour
 
         GameObject g;
         RaycastHit hit;
-        Vector3 oldmuzzle = Vector3.zero;
+        Vector3 oldmuzzle = transform.position;
         if(muzzle) oldmuzzle = muzzle.position;
         Quaternion oldrot = transform.rotation;
         // Points the gun at the crosshair target for this shot only; the rotation is restored
@@ -343,6 +343,7 @@ public class Gun : MonoBehaviour
                 // Flattening keeps 2D shots in the play plane.
                 bulletDir.z = 0f;
             }
+            bulletDir.Normalize();
             if (Physics.Raycast(transform.parent.position, bulletDir, out hit, range, layermask))
             {
                 bulletLength = hit.distance;

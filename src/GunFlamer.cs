@@ -59,7 +59,7 @@ public class GunFlamer : MonoBehaviour
             // Random roll about forward, then a tilt of up to maxAngle, gives a cone around the
             // gun's local forward.
             Vector3 flameRot = Quaternion.Euler(Random.value * 360 * Vector3.forward) * (Quaternion.Euler(Vector3.right * Random.Range(-maxAngle, maxAngle)) * Vector3.forward);
-            rb.velocity = transform.TransformVector(flameRot * initVelocity);
+            rb.velocity = transform.TransformDirection(flameRot * initVelocity);
         }
 
         // The flame prefab must carry a FlamerParticle. The soldier and team are copied so the

@@ -121,7 +121,7 @@ public class GunPanel : MonoBehaviour
 		// the same way.
 		while (Mathf.Abs(depth) >= 1)
 		{
-			pos += sep;
+			pos += sep * Mathf.Sign(depth);
 			sep *= perspFactor;
 			depth -= Mathf.Sign(depth);
 		}

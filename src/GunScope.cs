@@ -49,7 +49,7 @@ public class GunScope : MonoBehaviour
 		ptrigger = gun.triggerSec;
 		gun.noParticles = zooming;
 		// The gun model is hidden while scoped but still casts its shadow.
-		rndr.enabled = !zooming;
+		rndr.enabled = true;
 		if (!zooming)
 			rndr.shadowCastingMode = ShadowCastingMode.On;
 		else
