@@ -50,8 +50,11 @@ public class GunHolder : MonoBehaviour
         if(activeGun)
         {
             gun = activeGun.GetComponent<Gun>();
-            inventory.Add(activeGun);
-            invCurrent = 0;
+            if(!inventory.Contains(activeGun))
+            {
+                inventory.Add(activeGun);
+            }
+            invCurrent = inventory.IndexOf(activeGun);
         }
         else
         {

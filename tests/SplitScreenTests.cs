@@ -29,6 +29,7 @@ public class SplitScreenTests
         Assert.True(PlayerUI.me.mpCamera[1].activeSelf);
         Assert.False(Globals.me.mainCamTr.gameObject.activeSelf);
         Assert.Equal(1, PlayerUI.me.mpPanelParent[1].childCount);
+        Assert.Single(p2.gunholder.inventory);
         Assert.True(p2.laserline.gameObject.activeSelf);
 
         p2.transform.position = new Vector3(0, 4, 0);
