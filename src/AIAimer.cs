@@ -424,7 +424,7 @@ public class AIAimer : MonoBehaviour
             if (g.pelletCount > 0)
             {
                 // For shotguns, value counts every pellet as a hit.
-                value *= (float)g.pelletCount;
+                value *= g.pelletCount;
             }
 
             if (gunholder.inventory[i] == gunholder.activeGun)

@@ -454,7 +454,7 @@ public class AIController : MonoBehaviour
             // degrees to the right gives (1,0).
             float angDif = MouseLook.angle_difference(rotTar.y, lookRot.y);
 
-            inputTo = (Vector2)(Quaternion.Euler(0f, 0f, -angDif) * Vector3.up);
+            inputTo = Quaternion.Euler(0f, 0f, -angDif) * Vector3.up;
         }
         else
         {
@@ -537,7 +537,7 @@ public class AIController : MonoBehaviour
         }
 
         // Each clip or gun held multiplies ammo appeal by 0.9. With 5 clips, 0.9^5 ≈ 0.59.
-        float clipFactor = scorePerGun * Mathf.Pow(scoreAdjustPerGun, (float)numClips);
+        float clipFactor = scorePerGun * Mathf.Pow(scoreAdjustPerGun, numClips);
         // Medkit appeal follows (1 - health), so the most hurt value medkits most.
         float healthFactor = scorePerHealth * (1f - Mathf.Clamp01(soldier.health));
 

@@ -101,7 +101,7 @@ public class EditHistory : MonoBehaviour {
 				}
 			}
 			if (act.action == EditAction.ActionType.DelCube) {
-				GameObject go = Instantiate(me.mapedit.blockPrefab, (act.pStart + act.pEnd)*.5f, Quaternion.identity) as GameObject;
+				GameObject go = Instantiate(me.mapedit.blockPrefab, (act.pStart + act.pEnd)*.5f, Quaternion.identity);
 				go.transform.localScale = act.pEnd - act.pStart;
 				go.GetComponent<Block>().Init(false);
 			}
@@ -150,7 +150,7 @@ public class EditHistory : MonoBehaviour {
 			}
 			if (act.action == EditAction.ActionType.DelObj) {
 				if (act.kind >= 0 && act.kind < EditMode.me.availableObjects.Count) {
-					GameObject thing = Instantiate(EditMode.me.availableObjects[act.kind], act.pStart, Quaternion.identity) as GameObject;
+					GameObject thing = Instantiate(EditMode.me.availableObjects[act.kind], act.pStart, Quaternion.identity);
 					thing.name = EditMode.me.availableObjects[act.kind].name;
 				}
 			}
@@ -197,7 +197,7 @@ public class EditHistory : MonoBehaviour {
 		for (int i = 0; i < j; i++) {
 			EditAction act = stepList[currentStepInd].actionList[i];
 			if (act.action == EditAction.ActionType.AddCube) {
-				GameObject go = Instantiate(me.mapedit.blockPrefab, (act.pStart + act.pEnd)*.5f, Quaternion.identity) as GameObject;
+				GameObject go = Instantiate(me.mapedit.blockPrefab, (act.pStart + act.pEnd)*.5f, Quaternion.identity);
 				go.transform.localScale = act.pEnd - act.pStart;
 				go.GetComponent<Block>().Init(false);
 			}
@@ -248,7 +248,7 @@ public class EditHistory : MonoBehaviour {
 				name = EditMode.me.availableObjects[act.kind].name;
 			if (act.action == EditAction.ActionType.AddObj) {
 				if (act.kind >= 0 && act.kind < EditMode.me.availableObjects.Count) {
-					GameObject thing = Instantiate(EditMode.me.availableObjects[act.kind], act.pStart, Quaternion.identity) as GameObject;
+					GameObject thing = Instantiate(EditMode.me.availableObjects[act.kind], act.pStart, Quaternion.identity);
 					thing.name = EditMode.me.availableObjects[act.kind].name;
 				}
 			}

@@ -354,7 +354,7 @@ public class Globals : MonoBehaviour {
     me.expps[0].Emit(expBlazeCount);
     me.expps[1].Emit(expSmokeCount);
     //sound
-    GameObject ss = Instantiate(me.defaultSoundSource, pos, Quaternion.identity) as GameObject;
+    GameObject ss = Instantiate(me.defaultSoundSource, pos, Quaternion.identity);
     AudioSource sc = ss.GetComponent<AudioSource>();
     sc.volume = 1.0f;
     sc.clip = me.explodeSound;

@@ -149,7 +149,7 @@ public class Gun : MonoBehaviour
         if (continuousSound)
         {
             au = new AudioSource[1];
-            GameObject go = Instantiate(Globals.me.defaultSoundSource, transform.position, transform.rotation, transform) as GameObject;
+            GameObject go = Instantiate(Globals.me.defaultSoundSource, transform.position, transform.rotation, transform);
             au[0] = go.GetComponent<AudioSource>();
             au[0].clip = sound;
             au[0].loop = true;
@@ -167,7 +167,7 @@ public class Gun : MonoBehaviour
             au = new AudioSource[audioCount];
             for (int i = 0; i < au.Length; i++)
             {
-                GameObject go = Instantiate(Globals.me.defaultSoundSource, transform.position, transform.rotation, transform) as GameObject;
+                GameObject go = Instantiate(Globals.me.defaultSoundSource, transform.position, transform.rotation, transform);
                 au[i] = go.GetComponent<AudioSource>();
                 au[i].clip = sound;
             }
@@ -439,7 +439,7 @@ public class Gun : MonoBehaviour
                 }
                 else
                 {
-                    g = Instantiate(shellPrefab, transform.TransformPoint(shellPos), transform.rotation) as GameObject;
+                    g = Instantiate(shellPrefab, transform.TransformPoint(shellPos), transform.rotation);
                     Rigidbody rb = g.GetComponent<Rigidbody>();
                     rb.AddForceAtPosition(shellForceDir, rb.transform.position + 1f * Random.onUnitSphere, ForceMode.VelocityChange);
                     // Shells spawned at shell setting 1 cast no shadows.

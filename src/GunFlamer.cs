@@ -52,7 +52,7 @@ public class GunFlamer : MonoBehaviour
     public void Fire()
     {
         if (!flamePrefab) return;
-        GameObject flameGo = Instantiate(flamePrefab, transform.parent.position, Quaternion.identity) as GameObject;
+        GameObject flameGo = Instantiate(flamePrefab, transform.parent.position, Quaternion.identity);
         Rigidbody rb = flameGo.GetComponent<Rigidbody>();
         if (rb)
         {

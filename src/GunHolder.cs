@@ -191,7 +191,7 @@ public class GunHolder : MonoBehaviour
                 }
             }
         }
-        GameObject equip = Instantiate(gunPrefab) as GameObject;
+        GameObject equip = Instantiate(gunPrefab);
         // Instantiate appends a suffix to the name; restoring it keeps the name tie-break and the
         // default-gun name check working.
         equip.name = gunPrefab.name; // copy prefab name over Instantiate

@@ -51,7 +51,7 @@ public class GunRocketLauncher : MonoBehaviour
 
 		// The shown rocket itself is the template, and it may be inactive while reloading, which
 		// is why the copy is activated below.
-		GameObject g = Instantiate(rocket, transform.parent.position, rocket.transform.rotation) as GameObject;
+		GameObject g = Instantiate(rocket, transform.parent.position, rocket.transform.rotation);
 		// Detached so the rocket flies independently of the gun's movement.
 		g.transform.parent = null;
 		Rocket r = g.GetComponent<Rocket>();

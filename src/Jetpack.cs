@@ -40,7 +40,7 @@ public class Jetpack : MonoBehaviour
 		// sound
 		if (sound && !au)
 		{
-			GameObject g = Instantiate(Globals.me.defaultSoundSource, transform.position, transform.rotation, transform) as GameObject;
+			GameObject g = Instantiate(Globals.me.defaultSoundSource, transform.position, transform.rotation, transform);
 			au = g.GetComponent<AudioSource>();
 			au.clip = sound;
 			au.loop = true;

@@ -49,14 +49,14 @@ public class MapSaveLoad : MonoBehaviour {
 				if(w[0] == "block" && w.Length == 7) {
 					Vector3 a = new Vector3(Num(w[1]), Num(w[2]), Num(w[3]));
 					Vector3 b = new Vector3(Num(w[4]), Num(w[5]), Num(w[6]));
-					GameObject go = (GameObject)Instantiate(MapEditor.me.blockPrefab, (a + b) * 0.5f, Quaternion.identity);
+					GameObject go = Instantiate(MapEditor.me.blockPrefab, (a + b) * 0.5f, Quaternion.identity);
 					go.name = MapEditor.me.blockPrefab.name;
 					go.transform.localScale = Vector3.Max(a, b) - Vector3.Min(a, b);
 					go.GetComponent<Block>().Init(false);
 					lowest = Mathf.Min(lowest, Mathf.Min(a.y, b.y));
 				} else if(w[0] == "object" && w.Length == 5 && (kind = EditMode.getObjectInd(w[1])) >= 0) {
 					GameObject prefab = EditMode.me.availableObjects[kind];
-					GameObject go = (GameObject)Instantiate(prefab, new Vector3(Num(w[2]), Num(w[3]), Num(w[4])), Quaternion.identity);
+					GameObject go = Instantiate(prefab, new Vector3(Num(w[2]), Num(w[3]), Num(w[4])), Quaternion.identity);
 					go.name = prefab.name;
 				} else {
 					throw new FormatException(lines[i]);

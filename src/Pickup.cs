@@ -42,7 +42,7 @@ public class Pickup : MonoBehaviour {
 	
 	void Awake () {
 		if(fromPrefab && !init) {
-			GameObject g = (GameObject)Instantiate(fromPrefab);
+			GameObject g = Instantiate(fromPrefab);
 			g.transform.parent = transform;
 			g.transform.localPosition = Vector3.zero;
 			g.transform.SetAsFirstSibling();

@@ -19,7 +19,7 @@ public class PlayDataStorage : MonoBehaviour {
 			MainMenu.me.ChoseMap(Options.lastMap);
 			menu.ChoseMode(Options.lastMode);
 			menu.timeInput.text = Options.lastTimeLim.ToString();
-			menu.botDiff.value = (float)Options.lastBotDiff;
+			menu.botDiff.value = Options.lastBotDiff;
 			menu.ChoseDiff ();
 			menu.botInput.text = Options.lastBotCount.ToString();
 			menu.pname3d.text = Options.lastName;
@@ -27,7 +27,7 @@ public class PlayDataStorage : MonoBehaviour {
 			MainMenu.me.ChoseMap(Options.lastMap2d);
 			menu.ChoseMode(Options.lastMode2d);
 			menu.timeInput2d.text = Options.lastTimeLim2d.ToString();
-			menu.botDiff2d.value = (float)Options.lastBotDiff2d;
+			menu.botDiff2d.value = Options.lastBotDiff2d;
 			menu.ChoseDiff ();
 			menu.botInput2d.text = Options.lastBotCount2d.ToString();
 			menu.ChosePlayers(Options.lastPlayerCount);

@@ -40,7 +40,7 @@ public class PlayerList : MonoBehaviour {
 		
 		foreach(Soldier s in Soldier.list) {
 			if(s.team==team && !listed.ContainsKey(s)) {		//if in list AND not made yet
-				GameObject lio = (GameObject)Instantiate(listItemPrefab, transform.position, Quaternion.identity);
+				GameObject lio = Instantiate(listItemPrefab, transform.position, Quaternion.identity);
 				lio.transform.SetParent(transform, false);
 				RectTransform ltr = lio.GetComponent<RectTransform>();
 				ltr.anchoredPosition = new Vector2(0, -listItemHeight*listed.Count);

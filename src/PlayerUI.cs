@@ -40,7 +40,7 @@ public class PlayerUI : MonoBehaviour {
 
 	//pid -1 is the single HUD
 	public static GunPanel CreateGunPanel (Gun gun, int pid) {
-		GameObject g = (GameObject)Instantiate(me.gunPanelPrefab, pid < 0 ? me.panelParent : me.mpPanelParent[pid]);
+		GameObject g = Instantiate(me.gunPanelPrefab, pid < 0 ? me.panelParent : me.mpPanelParent[pid]);
 		GunPanel panel = g.GetComponent<GunPanel>();
 		panel.AssignGun(gun);
 		return panel;

@@ -170,7 +170,7 @@ public class Soldier : MonoBehaviour {
 			con.jetpack.fuel = Jetpack.fuelMax;
 			return;
 		}
-		GameObject g = (GameObject)Instantiate(Globals.me.defaultJetpack);
+		GameObject g = Instantiate(Globals.me.defaultJetpack);
 		g.transform.SetParent(anim.transform, false);
 		g.transform.localPosition = Globals.me.jetpackLocalPos;
 		Jetpack jp = g.GetComponent<Jetpack>();

@@ -51,7 +51,7 @@ public class SoldierHead : MonoBehaviour {
 		}
 		// Spawns a loose copy that keeps this head's velocity. It does nothing without a
 		// Rigidbody. It needs owner set, whose team picks the colors.
-		GameObject newOne = Instantiate( Globals.me.defaultHead, transform.position, transform.rotation, transform.parent ) as GameObject;
+		GameObject newOne = Instantiate( Globals.me.defaultHead, transform.position, transform.rotation, transform.parent );
 		SoldierHead h = newOne.GetComponent<SoldierHead>();
 		h.inPlace = false;
 		newOne.GetComponent<Collider>().enabled = true;
