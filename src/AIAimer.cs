@@ -100,7 +100,6 @@ public class AIAimer : MonoBehaviour
     {
         shoulders = transform.Find("body").Find("shoulders");
         soldier = GetComponent<Soldier>();
-        soldier = GetComponent<Soldier>();
         look = GetComponent<MouseLook>();
         ai = GetComponent<AIController>();
         con = GetComponent<Controller>();
@@ -414,8 +413,7 @@ public class AIAimer : MonoBehaviour
             if (!g)
                 continue;
 
-            if (g)
-                if (g.range * allowRangeFactor < tardist) continue; // no use, the target is outside my range with this weapon
+            if (g.range * allowRangeFactor < tardist) continue; // no use, the target is outside my range with this weapon
 
             // Value is damage per second; the 0.001 floor stops a zero interval from dividing by
             // zero.

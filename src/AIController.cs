@@ -631,7 +631,7 @@ public class AIController : MonoBehaviour
 
     public static bool LOS(Vector3 p1, Vector3 p2)
     {
-        float dist = (p1 - p2).magnitude; ;
+        float dist = (p1 - p2).magnitude;
 
 
         // Equal points are treated as visible; a zero-length raycast would carry no direction.

@@ -500,8 +500,7 @@ public class Gun : MonoBehaviour
                 col.enabled = s.team == 0 || s.team != soldier.team; //team No1 doesn't protect from friendly fire
             }
         }
-        CapsuleCollider scol = soldier.bodyCol;
-        scol.enabled = false;
+        soldier.bodyCol.enabled = false;
     }
 
     public void Reload()

@@ -95,8 +95,7 @@ public class GunHolder : MonoBehaviour
                 col.enabled = s.team == 0 || s.team != soldier.team; //team No1 doesn't protect from friendly fire
             }
         }
-        col = soldier.bodyCol;
-        col.enabled = false;
+        soldier.bodyCol.enabled = false;
 
         RaycastHit hit;
         if (Physics.Raycast(cam.camtr.position, cam.camtr.forward, out hit, aimRange, Globals.facemask))

@@ -64,9 +64,8 @@ public class Laserline2 : MonoBehaviour
 		}
 
 		// disable self collider
-		CapsuleCollider col2 = soldier.bodyCol;
 		// The owner's own collider is turned off so the ray does not stop on the carrier.
-		col2.enabled = false;
+		soldier.bodyCol.enabled = false;
 
 		// scale
 		Vector3 scale = initScale;
