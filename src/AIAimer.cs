@@ -118,10 +118,10 @@ public class AIAimer : MonoBehaviour
         inaccOffset = diffOffsets[difficulty] + Random.Range(-flucOffset, flucOffset);
         scopeAimImprovement = diffAimImprovement + Random.Range(-flucAimImprovement, flucAimImprovement);
 
-        delayBeforeReconsideringGun = Random.Range(2f, 5f);
+        delayBeforeReconsideringGun = Random.Range(delayBeforeReconsideringMin, delayBeforeReconsideringMax);
 
-        allowRangeFactor = Random.Range(1f, 2f);
-        sameGunScore = Random.Range(0f, 4f);
+        allowRangeFactor = Random.Range(allowRangeFactorMin, allowRangeFactorMax);
+        sameGunScore = Random.Range(sameGunScoreMin, sameGunScoreMax);
     }
 
     void Update()
@@ -430,7 +430,7 @@ public class AIAimer : MonoBehaviour
 
             // A random factor of 1/1.2 to 1.2 lets near-equal guns trade places between
             // evaluations.
-            value *= Random.Range(1f / 1.2f, 1.2f);
+            value *= Random.Range(1f / gunValueRandomizer, gunValueRandomizer);
 
             // bestScore starts at 0, so guns scoring 0 or less are never picked; if nothing
             // qualifies, the current gun is kept.

@@ -113,9 +113,9 @@ public class AIController : MonoBehaviour
 
         // Each soldier gets its own ±20% weighting, so bots value pickups and distance
         // differently.
-        scorePerGun = defScorePerGun * Random.Range(0.8f, 1.2f);
-        scorePerHealth = defScorePerHealth * Random.Range(0.8f, 1.2f);
-        scorePerMetre = defScorePerMetre * Random.Range(0.8f, 1.2f);
+        scorePerGun = defScorePerGun * Random.Range(1f - variationScore, 1f + variationScore);
+        scorePerHealth = defScorePerHealth * Random.Range(1f - variationScore, 1f + variationScore);
+        scorePerMetre = defScorePerMetre * Random.Range(1f - variationScore, 1f + variationScore);
     }
 
     public void Reset()
@@ -431,9 +431,9 @@ public class AIController : MonoBehaviour
         Vector2 planeRelToTargetFlatten = new Vector2(dirToTarget.x, dirToTarget.z); // 2D (dist from feet to groundPos),(dist from me to target)
 
         RaycastHit hit;
-        // A wall at knee height (below maxClimb) within radius+1m in layer 8 (mask 256) triggers a
+        // A wall at knee height (below maxClimb) within radius+1m on the block layer triggers a
         // jump.
-        con.m_Jump = Physics.Raycast(transform.position + Vector3.down * maxClimb, dirToTargetFlatten, out hit, m_CharacterController.radius + 1f, 256);
+        con.m_Jump = Physics.Raycast(transform.position + Vector3.down * maxClimb, dirToTargetFlatten, out hit, m_CharacterController.radius + 1f, 1 << Globals.blockLayer);
         
         if (con.m_Jump)
         {
@@ -483,7 +483,7 @@ public class AIController : MonoBehaviour
             }
             // The ground probe starts half a radius ahead; if nothing is found within tillGround,
             // the soldier jumps the gap.
-            con.m_Jump = !Physics.Raycast(transform.position + whereToMove * m_CharacterController.radius * 0.5f, Vector3.down, tillGround, 256);
+            con.m_Jump = !Physics.Raycast(transform.position + whereToMove * m_CharacterController.radius * 0.5f, Vector3.down, tillGround, 1 << Globals.blockLayer);
         }
 
     }
@@ -640,9 +640,9 @@ public class AIController : MonoBehaviour
             return true;
         }
 
-        // Only layer 8 (mask 256) blocks sight, so other colliders, such as soldiers, never block
+        // Only the block layer blocks sight, so other colliders, such as soldiers, never block
         // LOS.
-        if (Physics.Raycast(p1, p2 - p1, dist, 256))
+        if (Physics.Raycast(p1, p2 - p1, dist, 1 << Globals.blockLayer))
         {
             return false;
         }

@@ -193,17 +193,17 @@ public class Controller : MonoBehaviour {
 				else anim.walkTowards = Mathf.MoveTowards(anim.walkTowards, 0, changeRate);
 			}
 			sprintJumped = false;
-			// Sprinting cancels crouch. While a ray still finds ground (layer 8) a jump is owed;
+			// Sprinting cancels crouch. While a ray still finds ground (the block layer) a jump is owed;
 			// the first frame the ground is lost, such as running off a ledge, pays it as an
 			// automatic jump.
 			if (m_Sprint) {
 				m_Crouch = false;
-				bool hitground = Physics.Raycast(transform.position, Vector3.down, tillGround, 1<<8);
+				bool hitground = Physics.Raycast(transform.position, Vector3.down, tillGround, 1 << Globals.blockLayer);
 				if (hitground) {
 					oweJump = true;
-					// A player sprinting into a layer-8 obstacle at foot height jumps it
+					// A player sprinting into a block-layer obstacle at foot height jumps it
 					// automatically.
-					if ( soldier.isPlayer && Physics.Raycast(transform.position + colliderBase, transform.forward, m_CharacterController.radius + 1, 1<<8)) {
+					if ( soldier.isPlayer && Physics.Raycast(transform.position + colliderBase, transform.forward, m_CharacterController.radius + 1, 1 << Globals.blockLayer)) {
 						m_Jump = true;
 					}
 				}
@@ -257,11 +257,11 @@ public class Controller : MonoBehaviour {
 				anim.airBlend = Mathf.Max(anim.airBlend - deltatime / m_AirDur, 0);
 				
 				// A crouching player stops along any axis where the next step would leave the
-				// layer-8 ground, so crouching never walks off a ledge.
+				// block-layer ground, so crouching never walks off a ledge.
 				if (soldier.isPlayer && anim.crouching > 0) {
-					if ( !Physics.Raycast(transform.position + m_MoveDir.x * deltatime * Vector3.right, Vector3.down, tillGround, 1<<8) ) 
+					if ( !Physics.Raycast(transform.position + m_MoveDir.x * deltatime * Vector3.right, Vector3.down, tillGround, 1 << Globals.blockLayer) ) 
 						m_MoveDir.x = 0;
-					if ( !Globals.is2D && !Physics.Raycast(transform.position + m_MoveDir.z * deltatime * Vector3.forward, Vector3.down, tillGround, 1<<8) ) 
+					if ( !Globals.is2D && !Physics.Raycast(transform.position + m_MoveDir.z * deltatime * Vector3.forward, Vector3.down, tillGround, 1 << Globals.blockLayer) ) 
 						m_MoveDir.z = 0;
 				}
 			}

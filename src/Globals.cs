@@ -256,9 +256,9 @@ public class Globals : MonoBehaviour {
     }
     if (slowmo && (mode == -1 || mode == 0 && MapEditor.editing)) {
       slowmo = false;
-      // Multiplying by 4 undoes the 0.25 slow-motion factor when slow motion is forced off in the
-      // editor or in mode -1.
-      normalspeed *= 4;
+      // Dividing undoes the slow-motion factor when slow motion is forced off in the editor or in
+      // mode -1.
+      normalspeed /= slowMultiplier;
     }
     if (MainMenu.playReady && Soldier.mainPlayer) {
       GetPlayData();
@@ -407,7 +407,7 @@ public class Globals : MonoBehaviour {
   public static void Dust(Vector3 pos, Vector3 dir) {
     me.dusttr.position = pos;
     me.dusttr.forward = dir;
-    me.dustps[0].Emit(4);
+    me.dustps[0].Emit(dustCount);
     me.dustps[1].Emit(5);
     if (!is2D) {
       // No bullet holes are placed in 2D.

@@ -392,8 +392,8 @@ public class Gun : MonoBehaviour
             {
                 Globals.me.trailPool[Globals.me.trailPoolIndex].Place(oldmuzzle, transform.parent.position + bulletDir * bulletLength);
                 Globals.me.trailPoolIndex++;
-                // The tracer pool is a ring of 100 entries, so the oldest tracer is reused.
-                if (Globals.me.trailPoolIndex >= 100)
+                // The tracer pool is a ring, so the oldest tracer is reused.
+                if (Globals.me.trailPoolIndex >= Globals.trailPoolSize)
                 {
                     Globals.me.trailPoolIndex = 0;
                 }
@@ -430,9 +430,9 @@ public class Gun : MonoBehaviour
                 {
                     Globals.me.shellPool[Globals.me.shellPoolIndex].Place(transform.TransformPoint(shellPos), transform.rotation, shellForceDir);
                     Globals.me.shellPoolIndex++;
-                    // The shell pool is a ring of 300. Only the shared default shell prefab is
+                    // The shell pool is a ring. Only the shared default shell prefab is
                     // pooled; other prefabs are instantiated.
-                    if (Globals.me.shellPoolIndex >= 300)
+                    if (Globals.me.shellPoolIndex >= Globals.shellPoolSize)
                     {
                         Globals.me.shellPoolIndex = 0;
                     }
@@ -541,11 +541,11 @@ public class Gun : MonoBehaviour
             {
                 // Pitch is scaled relative to the current value, so on and off must alternate; the
                 // slowmo flag compared above ensures each change is applied once.
-                au[i].pitch *= 0.25f;
+                au[i].pitch *= Globals.slowMultiplier;
             }
             else
             {
-                au[i].pitch /= 0.25f;
+                au[i].pitch /= Globals.slowMultiplier;
             }
         }
     }

@@ -33,8 +33,8 @@ public class Jetpack : MonoBehaviour
 	void Awake()
 	{
 		prt = transform.GetChild(0).GetComponent<ParticleSystem>();
-		// Only layer 8 blocks lift from above.
-		layermask = (1 << 8);
+		// Only the block layer blocks lift from above.
+		layermask = (1 << Globals.blockLayer);
 		fuel = fuelMax;
 
 		// sound
@@ -218,9 +218,9 @@ public class Jetpack : MonoBehaviour
 		// Pitch is scaled by a quarter and restored by the inverse, so the toggles must stay
 		// paired.
 		if (slowmo)
-			au.pitch *= 0.25f;
+			au.pitch *= Globals.slowMultiplier;
 		else
-			au.pitch /= 0.25f;
+			au.pitch /= Globals.slowMultiplier;
 	}
 
 	public void OnCollisionEnter(Collision col)

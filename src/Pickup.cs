@@ -70,7 +70,7 @@ public class Pickup : MonoBehaviour {
 		
 		if(!matEnabled) matEnabled = rndr.sharedMaterial;
 		
-		if(action == 3 && myobj) {
+		if(action == action_gun && myobj) {
 			myobj.localPosition = Vector3.zero;
 			Gun g = myobj.GetComponent<Gun>();
 			matDisabled = g.transparentMat;
@@ -180,7 +180,7 @@ public class Pickup : MonoBehaviour {
 	//Effects
 	void Action (Soldier user) {
 		if(isGhost) return;		//This is an editor-only item
-		if(action == 1) {		//Health restoration item
+		if(action == action_med) {		//Health restoration item
 			user.health = 1.0f;
 			user.death.RegainHead(false);
 			if(user.isPlayer) {
@@ -192,7 +192,7 @@ public class Pickup : MonoBehaviour {
 		if(action == 2) {							//Jetpack item
 			user.EquipJetpack();
 		}
-		if(action == 3) {							//Gun item
+		if(action == action_gun) {							//Gun item
 			bool restoreMat = (rndr.sharedMaterial == matDisabled);
 			if(restoreMat) {
 				rndr.sharedMaterial = matEnabled;

@@ -44,10 +44,10 @@ public class SoundControl : MonoBehaviour {
 		if ( slowmo != Globals.me.slowmo ) {
 			slowmo = Globals.me.slowmo;
 			if ( slowmo ) {
-				au.pitch *= 0.25f;
+				au.pitch *= Globals.slowMultiplier;
 			}
 			else {
-				au.pitch /= 0.25f;
+				au.pitch /= Globals.slowMultiplier;
 			}
 		}
 	}
