@@ -79,7 +79,7 @@ public class AIController : MonoBehaviour
     [HideInInspector]
     public bool mustReset; // for detecting problems and doing an emergency reset
     private List<int> follow = new List<int>(); // plot the path to follow here
-    private List<int> parser = new List<int>();
+    private List<int> nextPoints = new List<int>();
     [HideInInspector]
     public Vector3 moveTo = Vector3.forward;
 
@@ -217,7 +217,7 @@ public class AIController : MonoBehaviour
                     }
                 }
 
-                parser.Clear();
+                nextPoints.Clear();
 
                 // Copy path list, taking away all points that the scanner has already passed
                 foreach (int val in AIOutliner.paths[lastPoint])
@@ -225,10 +225,10 @@ public class AIController : MonoBehaviour
                     // passedPoints is shared by all scanners, so each waypoint is claimed by only
                     // one branch and branches never overlap.
                     if (!passedPoints.Contains(val))
-                        parser.Add(val);
+                        nextPoints.Add(val);
                 }
 
-                if (parser.Count == 0) // deadend, do not advance further
+                if (nextPoints.Count == 0) // deadend, do not advance further
                 {
                     // A dead-end is skipped but stays active, so ChoosePath can still pick its
                     // route.
@@ -238,14 +238,14 @@ public class AIController : MonoBehaviour
                 {
                     // One or more pathways are available
                     // Create a new scanner for each pathway (ignoring/skipping any points that have been passed linearly before
-                    int sA = 0;
+                    int attempts = 0;
                     // Each extra branch copies this scanner into a free slot; the last remaining
                     // point is left to extend this scanner itself.
-                    while (parser.Count > 1)
+                    while (nextPoints.Count > 1)
                     {
-                        sA++;
+                        attempts++;
                         // This caps the loop in case free scanners run out.
-                        if (sA > scannerCount)
+                        if (attempts > scannerCount)
                         {
                             break;
                         }
@@ -259,10 +259,10 @@ public class AIController : MonoBehaviour
                                 scannerActive[j] = true;
 
                                 scanner[j].AddRange(scanner[i]);
-                                int r = Random.Range(0, parser.Count);
-                                scanner[j].Add(parser[r]);
-                                passedPoints.Add(parser[r]);
-                                parser.RemoveAt(r);
+                                int r = Random.Range(0, nextPoints.Count);
+                                scanner[j].Add(nextPoints[r]);
+                                passedPoints.Add(nextPoints[r]);
+                                nextPoints.RemoveAt(r);
                                 made = true;
 
 
@@ -284,9 +284,9 @@ public class AIController : MonoBehaviour
                     }
 
                     // let the final one (or the only one, if only one pathway was found) keep going with its current scanner
-                    scanner[i].Add(parser[0]);
-                    passedPoints.Add(parser[0]);
-                    parser.Clear();
+                    scanner[i].Add(nextPoints[0]);
+                    passedPoints.Add(nextPoints[0]);
+                    nextPoints.Clear();
                 }
 
                 if (reset)
@@ -609,22 +609,22 @@ public class AIController : MonoBehaviour
         }
         posCheckDelay = posCheckInterval; // next time look for my current position
 
-        int val = -1;
+        int nearest = -1;
         // Only waypoints within about 316m (99999 = 316²) and in sight can be picked; if none
         // qualify, -1 means no current waypoint.
-        float prev = 99999;
+        float nearestSqr = 99999;
 
         for (int i = 0; i < AIOutliner.waypoint.Count; i++)
         {
             float p = (transform.position - AIOutliner.waypoint[i]).sqrMagnitude;
-            if (p < prev && LOS(transform.position, AIOutliner.waypoint[i]))
+            if (p < nearestSqr && LOS(transform.position, AIOutliner.waypoint[i]))
             {
-                prev = p;
-                val = i;
+                nearestSqr = p;
+                nearest = i;
             }
         }
 
-        return val;
+        return nearest;
     }
 
     // check whether there is a clear line of sight between two points

@@ -185,10 +185,10 @@ public class Controller : MonoBehaviour {
 				else anim.walkTowards = Mathf.MoveTowards(anim.walkTowards, 0, changeRate);
 			}
 			else {
-				bool facinRight = anim.shoulderstr.forward.x > 0;
+				bool facingRight = anim.shoulderstr.forward.x > 0;
 				// Moving against the facing direction blends toward the backward walk (-1), so the
 				// soldier walks backward while aiming the other way.
-				if ( (m_Input.x < 0 && facinRight) || (m_Input.x > 0 && !facinRight) ) anim.walkTowards = Mathf.MoveTowards(anim.walkTowards, -1, changeRate);
+				if ( (m_Input.x < 0 && facingRight) || (m_Input.x > 0 && !facingRight) ) anim.walkTowards = Mathf.MoveTowards(anim.walkTowards, -1, changeRate);
 				else if (m_Input.x != 0 ) anim.walkTowards = Mathf.MoveTowards(anim.walkTowards, 1, changeRate);
 				else anim.walkTowards = Mathf.MoveTowards(anim.walkTowards, 0, changeRate);
 			}

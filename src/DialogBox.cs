@@ -30,8 +30,8 @@ public class DialogBox : MonoBehaviour {
 	
 	private void Update () {
 		if (foc) { foc = false;
-			UnityEngine.UI.InputField flied = initialFocus.GetComponent<UnityEngine.UI.InputField>();
-			if (flied) flied.ActivateInputField();
+			UnityEngine.UI.InputField field = initialFocus.GetComponent<UnityEngine.UI.InputField>();
+			if (field) field.ActivateInputField();
 			initialFocus.Select();
 		}
 	}

@@ -157,8 +157,8 @@ public class EditHistory : MonoBehaviour {
 			if (act.action == EditAction.ActionType.ChooseObj) {
 				bool found = false;
 				foreach (MapObject mo in MapObject.list) {
-					int inde = EditMode.getObjectInd(mo.gameObject.name);
-					if (mo.transform.position == obp && inde == obi) {
+					int objectInd = EditMode.getObjectInd(mo.gameObject.name);
+					if (mo.transform.position == obp && objectInd == obi) {
 						mo.transform.position = act.pStart;
 						found = true;
 						break;
@@ -274,8 +274,8 @@ public class EditHistory : MonoBehaviour {
 			if (act.action == EditAction.ActionType.ModObj) {
 				bool found = false;
 				foreach (MapObject mo in MapObject.list) {
-					int inde = EditMode.getObjectInd(mo.gameObject.name);
-					if (mo.transform.position == obp && inde == obi) {
+					int objectInd = EditMode.getObjectInd(mo.gameObject.name);
+					if (mo.transform.position == obp && objectInd == obi) {
 						mo.transform.position = act.pStart;
 						found = true;
 						break;

@@ -46,18 +46,18 @@ public class EditMode : MonoBehaviour {
     if (mode == 3) {
       // Works on a copy so that a change can be detected; when neither bracket is pressed no
       // object is reselected.
-      int oldind = objectInd;
+      int newInd = objectInd;
       if (Input.GetKeyDown(KeyCode.LeftBracket)) {
-        oldind--;
+        newInd--;
       } else if (Input.GetKeyDown(KeyCode.RightBracket)) {
-        oldind++;
+        newInd++;
       }
-      if (oldind != objectInd) {
+      if (newInd != objectInd) {
         // Wraps in both directions. With an empty availableObjects list this indexes element -1
         // and throws, so the list must not be empty in mode 3.
-        if (oldind >= availableObjects.Count) oldind = 0;
-        if (oldind < 0) oldind = availableObjects.Count - 1;
-        SetObject(availableObjects[oldind]);
+        if (newInd >= availableObjects.Count) newInd = 0;
+        if (newInd < 0) newInd = availableObjects.Count - 1;
+        SetObject(availableObjects[newInd]);
       }
     } else {
       // A bracket press in any other mode only switches to object mode and does not step the
@@ -151,19 +151,19 @@ public class EditMode : MonoBehaviour {
           }
           // For each axis, counts how many of the two faces (min and max) line up after rounding
           // to whole units; 2 means the extents match on that axis.
-          int x0 = 0;
-          int y0 = 0;
-          int z0 = 0;
-          if (Mathf.RoundToInt(min0.x) == Mathf.RoundToInt(min1.x)) x0++;
-          if (Mathf.RoundToInt(min0.y) == Mathf.RoundToInt(min1.y)) y0++;
-          if (Mathf.RoundToInt(min0.z) == Mathf.RoundToInt(min1.z)) z0++;
-          if (Mathf.RoundToInt(max0.x) == Mathf.RoundToInt(max1.x)) x0++;
-          if (Mathf.RoundToInt(max0.y) == Mathf.RoundToInt(max1.y)) y0++;
-          if (Mathf.RoundToInt(max0.z) == Mathf.RoundToInt(max1.z)) z0++;
+          int xMatch = 0;
+          int yMatch = 0;
+          int zMatch = 0;
+          if (Mathf.RoundToInt(min0.x) == Mathf.RoundToInt(min1.x)) xMatch++;
+          if (Mathf.RoundToInt(min0.y) == Mathf.RoundToInt(min1.y)) yMatch++;
+          if (Mathf.RoundToInt(min0.z) == Mathf.RoundToInt(min1.z)) zMatch++;
+          if (Mathf.RoundToInt(max0.x) == Mathf.RoundToInt(max1.x)) xMatch++;
+          if (Mathf.RoundToInt(max0.y) == Mathf.RoundToInt(max1.y)) yMatch++;
+          if (Mathf.RoundToInt(max0.z) == Mathf.RoundToInt(max1.z)) zMatch++;
           // When x and y match, the blocks are merged if they touch or overlap along z. For
           // example, centres z=0 and z=2 with depth 2 each give 2 <= 2, so the union spans z
           // -1..3.
-          if (x0 > 1 && y0 > 1) {
+          if (xMatch > 1 && yMatch > 1) {
               if (Mathf.Abs(t0.position.z - t1.position.z) <= 0.5f * (t0.localScale.z + t1.localScale.z)) {
               Vector3 min2 = Vector3.Min(min0, min1);
               Vector3 max2 = Vector3.Max(max0, max1);
@@ -181,7 +181,7 @@ public class EditMode : MonoBehaviour {
               break;
             }
           }
-          if (y0 > 1 && z0 > 1) {
+          if (yMatch > 1 && zMatch > 1) {
               if (Mathf.Abs(t0.position.x - t1.position.x) <= 0.5f * (t0.localScale.x + t1.localScale.x)) {
               Vector3 min2 = Vector3.Min(min0, min1);
               Vector3 max2 = Vector3.Max(max0, max1);
@@ -196,7 +196,7 @@ public class EditMode : MonoBehaviour {
               break;
             }
           }
-          if (x0 > 1 && z0 > 1) {
+          if (xMatch > 1 && zMatch > 1) {
               if (Mathf.Abs(t0.position.y - t1.position.y) <= 0.5f * (t0.localScale.y + t1.localScale.y)) {
               Vector3 min2 = Vector3.Min(min0, min1);
               Vector3 max2 = Vector3.Max(max0, max1);

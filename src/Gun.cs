@@ -33,7 +33,7 @@ public class Gun : MonoBehaviour
     public float inaccuracyAdd;
     public float inaccuracyDec;
     public const float inaccuracyCrouchFactor = 0.75f;
-    public const float innacuracyFactor2d = 2f;
+    public const float inaccuracyFactor2d = 2f;
 
     public int ammoMax;
     [HideInInspector]
@@ -128,9 +128,9 @@ public class Gun : MonoBehaviour
         transform.localPosition = holdPos;
         if(soldier && soldier.anim.leftHanded)
         {
-            Vector3 v10 = holdPos;
-            v10.x = -v10.x;
-            transform.localPosition = v10;
+            Vector3 leftPos = holdPos;
+            leftPos.x = -leftPos.x;
+            transform.localPosition = leftPos;
         }
         else
         {
@@ -337,7 +337,7 @@ public class Gun : MonoBehaviour
             float bulletLength = range;
             // Each pellet is offset by a random point in a circle scaled by the current
             // inaccuracy, doubled in 2D. The ray starts at the parent position, not at the muzzle.
-            Vector3 bulletDir = transform.TransformDirection(Vector3.forward + (Vector3)(inaccuracy * (Globals.is2D ? innacuracyFactor2d : 1f) * Random.insideUnitCircle));
+            Vector3 bulletDir = transform.TransformDirection(Vector3.forward + (Vector3)(inaccuracy * (Globals.is2D ? inaccuracyFactor2d : 1f) * Random.insideUnitCircle));
             if(Globals.is2D)
             {
                 // Flattening keeps 2D shots in the play plane.

@@ -26,17 +26,17 @@ public class SoundControl : MonoBehaviour {
 		// drag in sideView mode
 		Vector3 delta = PlayerUI.me.mpCamera[0].transform.position - src.transform.position;
 		delta.z = 0;
-		float dt = delta.sqrMagnitude;
+		float nearest = delta.sqrMagnitude;
 		for ( int i = 1; i < Soldier.localPlayerNum; i++ ) {
 			delta = PlayerUI.me.mpCamera[i].transform.position - src.transform.position;
 			delta.z = 0;
-			float dii = delta.sqrMagnitude;
-			if ( dii < dt ) {
-				dt = dii;
+			float distSq = delta.sqrMagnitude;
+			if ( distSq < nearest ) {
+				nearest = distSq;
 			}
 		}
-		dt = Mathf.Sqrt(dt);
-		src.volume = maxVol * src.GetCustomCurve(AudioSourceCurveType.CustomRolloff).Evaluate(dt / src.maxDistance);
+		nearest = Mathf.Sqrt(nearest);
+		src.volume = maxVol * src.GetCustomCurve(AudioSourceCurveType.CustomRolloff).Evaluate(nearest / src.maxDistance);
 	}
 	public void CheckSlowmo () {
 		// Pitch changes only on a toggle, so dividing by 0.25 undoes the earlier multiply. Scaling

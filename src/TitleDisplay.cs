@@ -64,9 +64,9 @@ public class TitleDisplay : MonoBehaviour {
 		else {
 			// Camera yaw swings ±oscAmp degrees and distance runs distFromCenter ± ampOscAmp. 6.28
 			// is about 2π. With the defaults, yaw repeats every 20 s and distance every 100 s.
-			Vector3 zerp = Quaternion.Euler(0, oscAmp * Mathf.Sin(6.28f*oscFrq*(Time.time-baseTime)), 0)*baseVec;
+			Vector3 camDir = Quaternion.Euler(0, oscAmp * Mathf.Sin(6.28f*oscFrq*(Time.time-baseTime)), 0)*baseVec;
 			float ampnow = distFromCenter - ampOscAmp * Mathf.Sin(6.28f*ampOscFrq*(Time.time-baseTime));
-			camtr.position = focusPoint + zerp * ampnow;
+			camtr.position = focusPoint + camDir * ampnow;
 			camtr.LookAt(focusPoint);
 			foreach ( Soldier s in Soldier.list ) {
 				if ( s.deadState ) {
